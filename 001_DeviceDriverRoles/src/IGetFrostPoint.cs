@@ -1,0 +1,10 @@
+namespace DeviceDriverRoles
+{
+    public interface IGetFrostPoint : IDeviceRole
+    {
+        /// <summary>
+        /// Null means no frost point reading was obtained.
+        /// </summary>
+        double? GetFrostPoint();
+    }
+}

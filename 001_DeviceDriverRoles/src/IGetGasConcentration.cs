@@ -1,0 +1,10 @@
+namespace DeviceDriverRoles
+{
+    public interface IGetGasConcentration : IDeviceRole
+    {
+        /// <summary>
+        /// Null means no concentration reading was obtained.
+        /// </summary>
+        double? GetGasConcentration();
+    }
+}

@@ -1,0 +1,11 @@
+namespace DeviceDriverRoles
+{
+    /// <summary>
+    /// Turns venting on and off.
+    /// </summary>
+    public interface IVentControl : IDeviceRole
+    {
+        void VentOn();
+        void VentOff();
+    }
+}

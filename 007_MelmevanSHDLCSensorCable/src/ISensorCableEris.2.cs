@@ -1,0 +1,7 @@
+namespace Melmevan.SHDLC.SensorCable
+{
+	public interface ISensorCableEris : ISensorCableFlowSensor
+	{
+		string SensorPartName { get; }
+	}
+}

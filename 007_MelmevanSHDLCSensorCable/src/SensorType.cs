@@ -1,0 +1,11 @@
+namespace Melmevan.SHDLC.SensorCable
+{
+	public enum SensorType : byte
+	{
+		Titan = 0,
+		Elara = 1,
+		Atlas = 2,
+		Eris = 3,
+		Yushan = 4
+	}
+}
