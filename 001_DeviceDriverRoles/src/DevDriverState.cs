@@ -12,6 +12,11 @@ namespace DeviceDriverRoles
 	    Pending = 1,        
 	    Complete = 2,        
 	    Error = 4,        
-	    Canceled = 8   
+	    Canceled = 8,
+	    Initial = None,
+	    Busy = Pending,
+	    Measuring = Pending,
+	    Ready = Complete,
+	    Operational = Complete
     }
 }

@@ -1,6 +1,5 @@
 using System;
 
-using WELTAREN.Framework.BaseClasses;
 using Gurock.SmartInspect;
 
 

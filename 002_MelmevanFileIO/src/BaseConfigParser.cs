@@ -1,5 +1,4 @@
 using Melmevan.Redistributables.Exceptions;
-using Melmevan.BasicTypes;
 using Gurock.SmartInspect;
 
 

@@ -1,4 +1,3 @@
-using Melmevan.BasicTypes;
 using Melmevan.Redistributables.Exceptions;
 using System;
 using System.Collections.Generic;

@@ -28,7 +28,17 @@ namespace Melmevan.FileIO
             /// <summary>
             /// Compare the content of the embedded resource to the content of the existing output file.
             /// </summary>
-            CompareContent
+            CompareContent,
+
+            /// <summary>
+            /// Replace the existing output file: the same as AlwaysOverwrite.
+            /// </summary>
+            Replace = AlwaysOverwrite,
+
+            /// <summary>
+            /// Keep the file in the application's directory, rewriting it only when its content differs.
+            /// </summary>
+            ApplicationDirectory = CompareContent
         }
 
         /// <summary>

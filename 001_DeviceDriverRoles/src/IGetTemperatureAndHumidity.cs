@@ -1,0 +1,6 @@
+namespace DeviceDriverRoles
+{
+    public interface IGetTemperatureAndHumidity : IGetTemperature, IGetRelativeHumidity
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace DeviceDriverRoles
+{
+    public interface IGetVoltageAndCurrent : IGetVoltage, IGetCurrent
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Xunit;
+
+namespace SensorViewer.Tests
+{
+    public class LibsTests
+    {
+    }
+}
