@@ -13,6 +13,16 @@ namespace Melmevan.SHDLC.SensorCable
 		/// <summary>
 		/// The 7-bit address range without reserved ranges. (0x08..0x77)
 		/// </summary>
-		Range8To119 = 1
+		Range8To119 = 1,
+
+		/// <summary>
+		/// Other spelling of <see cref="Range8To119"/>.
+		/// </summary>
+		Range08to119 = Range8To119,
+
+		/// <summary>
+		/// The 7-bit address range without reserved ranges, stopping at the first address found.
+		/// </summary>
+		StopAfterFirstAddress = 2
 	}
 }

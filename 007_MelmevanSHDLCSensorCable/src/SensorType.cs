@@ -6,6 +6,8 @@ namespace Melmevan.SHDLC.SensorCable
 		Elara = 1,
 		Atlas = 2,
 		Eris = 3,
-		Yushan = 4
+		Yushan = 4,
+		SHT35 = 5,
+		SDP3x = 6
 	}
 }

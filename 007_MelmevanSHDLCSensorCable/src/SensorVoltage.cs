@@ -13,6 +13,12 @@ namespace Melmevan.SHDLC.SensorCable
 		/// <summary>
 		/// Supply voltage: 5 Volt.
 		/// </summary>
-		Voltage5 = 1
+		Voltage5 = 1,
+
+		/// <summary>
+		/// Other names of the low supply voltage setting.
+		/// </summary>
+		V3_3 = Voltage3_5,
+		Voltage33V = Voltage3_5
 	}
 }
