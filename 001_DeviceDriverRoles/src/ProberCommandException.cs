@@ -58,20 +58,20 @@ namespace DeviceDriverRoles
             SiAuto.Main.LogError("Prober command error with no message occured.");
         }
         /// <summary>
-        /// The message is only logged as an error, not passed to the base exception.
+        /// The message is logged as an error.
         /// </summary>
-        public ProberCommunicationException(string aMsg)
+        public ProberCommunicationException(string aMsg) : base(aMsg)
         {
             SiAuto.Main.LogError(aMsg);
         }
-        public ProberCommunicationException(string aMsg, DeviceDriverLogSeverity aSev)
+        public ProberCommunicationException(string aMsg, DeviceDriverLogSeverity aSev) : base(aMsg)
         {
             LogToSmartInspect(aMsg, aSev);
         }
         /// <summary>
         /// Logs the inner exception first, then the message.
         /// </summary>
-        public  ProberCommunicationException(string aMsg, DeviceDriverLogSeverity aSev, Exception aInnerException)
+        public  ProberCommunicationException(string aMsg, DeviceDriverLogSeverity aSev, Exception aInnerException) : base(aMsg, aInnerException)
         {
             SiAuto.Main.LogException(aInnerException);
             LogToSmartInspect(aMsg, aSev);

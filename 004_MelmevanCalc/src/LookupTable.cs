@@ -39,15 +39,15 @@ namespace Melmevan.Calc
     protected int FindLowerIndexInGrid(IList<double> grid, double valueAtWhichToInterpolateAt, PolynomialInterpolation interpolation)
     {
       int stepsUp = (int)(interpolation.Order / 2.0);
-      int lowerIndex = 0;
+      int lowerIndex = grid.Count - 1;
 
       for (int gridCounter = 0; gridCounter < grid.Count; gridCounter++)
       {
         double gridElement = grid[gridCounter];
         double currentDistance = gridElement - valueAtWhichToInterpolateAt;
 
-        // If no element reaches the value, lowerIndex stays 0 here and is then clamped. Values
-        // above the grid end up at the start window rather than the end.
+        // If no element reaches the value, lowerIndex stays at the last point and is then
+        // clamped, so values above the grid use the end window.
         if (currentDistance >= 0)
         {
           // We just exceeded the value at which to interpolate.

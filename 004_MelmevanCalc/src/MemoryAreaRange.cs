@@ -181,11 +181,11 @@ namespace Melmevan.Calc
             int startIndex = ConvertBitNumberToIndex(aStartBit);
             int endIndex = ConvertBitNumberToIndex(aEndBit);
             int nbrOfLines = GetNumberOfMemLines(aStartBit, aEndBit);
-            // Arrays longer than nbrOfLines pass this check.
+            // Arrays longer than nbrOfLines pass this check; only the first nbrOfLines are used.
             CheckArraySize(aMemLines, nbrOfLines);
+            aMemLines = aMemLines.Take(nbrOfLines).ToArray();
             int returnBits;
-            // The branch is chosen by the array length. With one line the whole range lies inside
-            // it, so a single masked extract is enough.
+            // With one line the whole range lies inside it, so a single masked extract is enough.
             if (aMemLines.Length == 1)
             {
                 // Extracts bits startIndex..endIndex of the only line and shifts them down to bit
@@ -264,7 +264,7 @@ namespace Melmevan.Calc
                 memBits[i] = (byte)aMemBytes[i];
             }
             // The array is expected to start with the line that holds aStartBit. The result has
-            // one element for a single-line input and one per input line otherwise.
+            // one element per line the range spans.
             int[] writableMemBits = PutValueIntoMemory ( memBits, aData, aStartBit, aEndBit );
             byte[] writableMemBytes = new byte[writableMemBits.Length];
             for ( int i = 0; i < writableMemBits.Length; i++ )
@@ -427,6 +427,7 @@ namespace Melmevan.Calc
             int endIndex = ConvertBitNumberToIndex ( aEndBit );
             int nbrOfLines = GetNumberOfMemLines ( aStartBit, aEndBit );
             CheckArraySize ( aMemLines, nbrOfLines );
+            aMemLines = aMemLines.Take ( nbrOfLines ).ToArray ();
             // The available bits are endIndex + width * (array length - 1) - startIndex + 1. With
             // width 8 and bits 5 to 10 that is 2 + 8 - 5 + 1 = 6, so data up to 63 is accepted and
             // 64 throws.

@@ -141,7 +141,7 @@ namespace Melmevan.Calc
     private double InterpolateOnQuadraticGrid(double valueAtWhichToInterpolate)
     {
       var nodesToConsider = Interpolation.RequiredNodeLength;
-      var indexToConsider = FindLowerIndexInGrid(_linearGridInX, valueAtWhichToInterpolate, Interpolation);
+      var indexToConsider = FindLowerIndexInGrid(_linearGridInX, valueAtWhichToInterpolate, new PolynomialInterpolation(1));
       var subGrid = new double[nodesToConsider];
       var subNodes = new double[nodesToConsider];
 

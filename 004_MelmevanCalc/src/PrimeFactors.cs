@@ -108,6 +108,8 @@ namespace Melmevan.Calc
         /// <returns></returns>
         public static int GCD(int aA, int aB)
         {
+            // 0 has no prime factors to merge (factoring it never ends): gcd(0, x) = x.
+            if (aA == 0 || aB == 0) { return aA + aB; }
             PrimeFactors fact = new PrimeFactors();
             // Both calls share fact, so the second call reuses the primes found by the first.
             IEnumerable<Int32> primeFactA = GetPrimeFactors(aA, fact);
@@ -118,8 +120,8 @@ namespace Melmevan.Calc
             IEnumerator<Int32> enumB = primeFactB.GetEnumerator();
             enumA.Reset();
             enumB.Reset();
-            enumA.MoveNext();
-            enumB.MoveNext();
+            // A value of 1 has no prime factors, so the gcd is 1.
+            if (!enumA.MoveNext() || !enumB.MoveNext()) { return gcd; }
 
             // Merges the two ascending lists. It advances whichever side holds the smaller factor,
             // multiplies in equal factors and advances both. 12 (2,2,3) and 18 (2,3,3) match on 2

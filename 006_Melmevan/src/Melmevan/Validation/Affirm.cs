@@ -97,8 +97,8 @@ namespace Melmevan.Validation
 
         // Out of range only when the value lies on the same side of both bounds; a comparison of 0
         // against either bound never triggers this.
-        if (outsideLowerBoundComparison == -1 && outsideUpperBoundComparison == -1 ||
-            outsideLowerBoundComparison == 1 && outsideUpperBoundComparison == 1)
+        if (outsideLowerBoundComparison < 0 && outsideUpperBoundComparison < 0 ||
+            outsideLowerBoundComparison > 0 && outsideUpperBoundComparison > 0)
         {
           valueOutOfRange = true;
         }
@@ -129,8 +129,8 @@ namespace Melmevan.Validation
 
         // A value equal to the lower bound compares as 0 and is never caught here, which is what
         // makes the lower bound inclusive.
-        if (outsideLowerBoundComparison == 1 && outsideUpperBoundComparison >= 0 ||
-            outsideLowerBoundComparison == -1 && outsideUpperBoundComparison == -1)
+        if (outsideLowerBoundComparison > 0 && outsideUpperBoundComparison >= 0 ||
+            outsideLowerBoundComparison < 0 && outsideUpperBoundComparison < 0)
         {
           valueOutOfRange = true;
         }
@@ -160,8 +160,8 @@ namespace Melmevan.Validation
         var outsideUpperBoundComparison = value.CompareTo(upperBound);
 
         // The <= 0 on the lower comparison is what excludes a value equal to the lower bound.
-        if (outsideLowerBoundComparison <= 0 && outsideUpperBoundComparison == -1 ||
-            outsideLowerBoundComparison == 1 && outsideUpperBoundComparison == 1)
+        if (outsideLowerBoundComparison <= 0 && outsideUpperBoundComparison < 0 ||
+            outsideLowerBoundComparison > 0 && outsideUpperBoundComparison > 0)
         {
           valueOutOfRange = true;
         }
@@ -190,7 +190,7 @@ namespace Melmevan.Validation
         var outsideLowerBoundComparison = value.CompareTo(lowerBound);
         var outsideUpperBoundComparison = value.CompareTo(upperBound);
 
-        if (outsideLowerBoundComparison != 1 || outsideUpperBoundComparison != -1)
+        if (outsideLowerBoundComparison <= 0 || outsideUpperBoundComparison >= 0)
         {
           valueOutOfRange = true;
         }
