@@ -250,7 +250,4 @@ namespace SensorViewer
 
         #endregion
     }
-
-
-    public enum Ads1100VoltmeterProdMeasID { VoltageNormalized, VoltagePercent, Voltage }
 }

@@ -271,7 +271,4 @@ namespace SensorViewer
 
         #endregion
     }
-
-
-    public enum ArielProdMeasureID { PressMeasLinPa, PressMeasTickLin, PressMeasTickRaw, TempMeasLinC, TempMeasLinF, TempMeasTickRaw }
 }

@@ -496,9 +496,9 @@ namespace SensorViewer
                 // The initial timestamp.
                 DateTime lLastTimestamp;
                 // lLastTimestamp is never updated inside the loop, so each cycle's elapsed time
-                // counts from the thread start; with NoTimestamp the base is tick 0, so the
+                // counts from the thread start; with Absolute the base is tick 0, so the
                 // elapsed value equals the current time.
-                if (TimeStampFormat == TimestampFormat.NoTimestamp)
+                if (TimeStampFormat == TimeInfoFormat.Absolute)
                     lLastTimestamp = new DateTime(0);
                 else
                     lLastTimestamp = lDtPrecise.Now;

@@ -351,7 +351,4 @@ namespace SensorViewer
 
         #endregion
     }
-
-
-    public enum AtlasProdMeasureID { FlowMeasDefaultMA16, FlowMeasDefaultMA8, FlowMeasDefault, FlowMeasRaw, FlowMeasLin, TempMeasRaw, TempMeasLinC, TempMeasLinF }
 }

@@ -431,7 +431,7 @@ namespace SensorViewer
         delay_timer.Start();
 
         // get date/time
-        if (this.TimeStampFormat == MeasureTimeStampFormatEnum.Relative)
+        if (this.TimeStampFormat == TimeInfoFormat.Absolute)
         {
           MeasureStart = new DateTime(0);
         }
@@ -462,8 +462,8 @@ namespace SensorViewer
         {
           #region Preparation.
 
-          // In Relative mode MeasureStart is tick 0, so the stamp is the absolute time. In other
-          // modes it is the time elapsed since the loop started.
+          // In Absolute mode MeasureStart is tick 0, so the stamp is the absolute time. In
+          // Relative mode it is the time elapsed since the loop started.
           time_stamp = new DateTime((date_time_precise.Now - MeasureStart).Ticks);
 
           #endregion

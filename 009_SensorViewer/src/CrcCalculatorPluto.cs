@@ -14,5 +14,19 @@ namespace SensorViewer
         public CrcCalculatorPluto()
         {
         }
+
+        public override void AddCrcToOutgoingData(ComData aComData)
+        {
+        }
+
+        public override AppLayerError.Type CheckAndRemoveCrcFromIncomingData(ComData aComData)
+        {
+            return AppLayerError.Type.NoError;
+        }
+
+        public override int GetInputFrameSizeWithCrc(int aSizeWithoutCrc)
+        {
+            return aSizeWithoutCrc;
+        }
     }
 }

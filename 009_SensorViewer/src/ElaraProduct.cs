@@ -552,9 +552,9 @@ namespace SensorViewer
                 // Momentaneous time stamp
                 DateTime measTSnow;
 
-                // With RelativeFirstMeasure the base is zero, so deltaTS equals the current
-                // timestamp. Otherwise deltaTS is the time since this point.
-                if (TimeStampFormat == TimeStampFormatEnum.RelativeFirstMeasure)
+                // With Absolute the base is zero, so deltaTS equals the current timestamp.
+                // Otherwise deltaTS is the time since this point.
+                if (TimeStampFormat == TimeInfoFormat.Absolute)
                 {
                     measTSnow = new DateTime(0);
                 }

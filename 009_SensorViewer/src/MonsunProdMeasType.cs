@@ -253,7 +253,4 @@ namespace SensorViewer
 
         #endregion
     }
-
-
-    public enum MonsunProdMeasureID { TempMeasCelsius, TempMeasFahrenheit, TempMeasTickST, HumiMeasPercentRH, HumiMeasTicksRH }
 }

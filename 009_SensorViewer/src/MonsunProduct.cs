@@ -1,15 +1,9 @@
-using ComClassLibrary;
-using ProductMonsunClassLibrary;
-using Melmevan;
-using MelmevanAppLayerLibrary;
-using MelmevanComLayerLib;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Threading;
 using System.Windows.Forms;
-using NetLib.Unit;
 
 namespace SensorViewer
 {
@@ -359,6 +353,30 @@ namespace SensorViewer
             return ((MonsunSensor)Sensor).DisbaleHeater();
         }
 
+        /// <summary>
+        /// Every result is a full 16-bit tick; the repeatability setting changes the noise, not the
+        /// resolution.
+        /// </summary>
+        public override List<int> GetPossibleResolutions(ProdMeasType aMeasureType)
+        {
+            return new List<int>(new int[] { 16 });
+        }
+
+        public override AppLayerError.Type GetResolution(ProdMeasType aMeasureType, out int aResolution)
+        {
+            aResolution = 16;
+            return AppLayerError.Type.NoError;
+        }
+
+        public override AppLayerError.Type SetResolution(ProdMeasType aMeasureType, int aResolution)
+        {
+            if (aResolution != 16)
+            {
+                throw new Exception("MonsunProduct.SetResolution: resolution of " + aResolution + "bit is not possible with the measurement '" + aMeasureType + "'.");
+            }
+            return AppLayerError.Type.NoError;
+        }
+
         public override AppLayerError.Type GetProductSerial(out UInt64 aSerial)
         {
             return ((MonsunSensor)Sensor).GetChipSerial(out aSerial);
@@ -434,20 +452,15 @@ namespace SensorViewer
                 DateTime lStartTimeStamp;
                 switch (TimeStampFormat)
                 {
-                    case TimeStampFormatEnum.TickCount:
+                    case TimeInfoFormat.Absolute:
                         {
-                            // For TickCount the start is 0, so the "relative" stamp becomes the
-                            // absolute DateTimePrecise time.
+                            // For Absolute the start is 0, so the stamp is the DateTimePrecise
+                            // time itself.
                             lStartTimeStamp = new DateTime(0);
                         }
                         break;
-                    case TimeStampFormatEnum.DateTimeWithOffset:
-                        {
-                            lStartTimeStamp = lDateTimePrecise.Now;
-                        }
-                        break;
                     default:
-                    case TimeStampFormatEnum.DateTimePrecise:
+                    case TimeInfoFormat.Relative:
                         {
                             lStartTimeStamp = lDateTimePrecise.Now;
                         }

@@ -380,6 +380,30 @@ namespace SensorViewer
         }
 
         /// <summary>
+        /// Every result is a full 16-bit tick; the repeatability setting changes the noise, not the
+        /// resolution.
+        /// </summary>
+        public override List<int> GetPossibleResolutions(ProdMeasType aMeasureType)
+        {
+            return new List<int>(new int[] { 16 });
+        }
+
+        public override AppLayerError.Type GetResolution(ProdMeasType aMeasureType, out int aResolution)
+        {
+            aResolution = 16;
+            return AppLayerError.Type.NoError;
+        }
+
+        public override AppLayerError.Type SetResolution(ProdMeasType aMeasureType, int aResolution)
+        {
+            if (aResolution != 16)
+            {
+                throw new Exception("MonsunSTS3xProduct.SetResolution: resolution of " + aResolution + "bit is not possible with the measurement '" + aMeasureType + "'.");
+            }
+            return AppLayerError.Type.NoError;
+        }
+
+        /// <summary>
         /// returns the product specific serial number of connected product
         /// </summary>
         /// <param name="aSerial">Product serial number</param>
@@ -472,7 +496,7 @@ namespace SensorViewer
                 }
 
                 lMeasSampleTakenStopWatch.Start();
-                if (TimeStampFormat == MeasideParser.TimeStampFormat.No)
+                if (TimeStampFormat == TimeInfoFormat.Absolute)
                 {
                     lStartTime = new DateTime(0);
                 }
@@ -529,7 +553,7 @@ namespace SensorViewer
                 while (!MeasureThreadStopRequested)
                 {
                     // Timestamps are relative to the thread start. When the timestamp format is
-                    // No, the start is tick 0, so the raw current time is stored instead.
+                    // Absolute, the start is tick 0, so the raw current time is stored instead.
                     lTimeStamp = new DateTime((lDateTimePreciseClass.Now - lStartTime).Ticks);
 
                     //***********  Meas Code Here ******************

@@ -397,7 +397,7 @@ namespace SensorViewer
 				// start loop timer
 				lSw1s.Start();
 
-				if (this.TimeStampFormat == SensorProduct.TimeStampFormatEnum.relativeInUs)
+				if (this.TimeStampFormat == TimeInfoFormat.Absolute)
 				{
 					lStartTime = new DateTime(0);
 				}

@@ -13,9 +13,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
 using System.Windows.Forms;
-using Melmevan.HDLC;
 using Melmevan.SHDLC;
-using Melmevan.SHDLC.DataLink;
 using Melmevan.SHDLC.SensorCable;
 
 namespace SensorViewer
@@ -273,6 +271,78 @@ namespace SensorViewer
             return (AppLayerError.Type.NoError);
         }
 
+        /// <summary>
+        /// One sample as the measurement thread reads it: the macro runs in continuous mode until
+        /// the first interlaced row (flow, temperature, custom) arrives, then it is stopped again.
+        /// aChannel is 0, 1 or 2 like in GetMeasureInfo(int).
+        /// </summary>
+        public override AppLayerError.Type Measure(int aChannel, out MeasValue aMeasValue)
+        {
+            if ((aChannel < 0) || (aChannel >= _PossibleMeasurements.Count))
+            {
+                throw new Exception("ScDpSensorsSDP3xSDP8xxProduct.Measure: channel number is out of range.");
+            }
+            _Device.StopContinuousMeasurement();
+            _Device.ClearBuffer();
+            if (_MacroArguments == null)
+            {
+                _Device.StartContMeasurementWithCommand(Convert.ToUInt16(MeasureThreadLoopDelayMs), _MacroAddress);
+            }
+            else
+            {
+                _Device.StartContMeasurementWithParameter(Convert.ToUInt16(MeasureThreadLoopDelayMs), _MacroAddress, _MacroArguments);
+            }
+            try
+            {
+                DateTime lTimeout = DateTime.Now.AddMilliseconds(MeasureThreadLoopDelayMs + 1000);
+                uint lLost;
+                ushort lRemaining, lChannels;
+                short[] lData = _Device.GetInterlacedBufferSigned(out lLost, out lRemaining, out lChannels);
+                while (lData.Length < 3)
+                {
+                    if (DateTime.Now > lTimeout)
+                    {
+                        throw new TimeoutException("ScDpSensorsSDP3xSDP8xxProduct.Measure: no measurement from the sensor cable.");
+                    }
+                    System.Threading.Thread.Sleep(10);
+                    lData = _Device.GetInterlacedBufferSigned(out lLost, out lRemaining, out lChannels);
+                }
+                aMeasValue = new MeasValLin((float)lData[aChannel] / _ScaleFactor[aChannel]);
+            }
+            finally
+            {
+                _Device.StopContinuousMeasurement();
+            }
+            return AppLayerError.Type.NoError;
+        }
+
+
+        /// <summary>
+        /// The values are signed 16-bit numbers; the resolution cannot be changed.
+        /// </summary>
+        public override List<int> GetPossibleResolutions(ProdMeasType aMeasureType)
+        {
+            return new List<int> { 16 };
+        }
+
+
+        public override AppLayerError.Type GetResolution(ProdMeasType aMeasureType, out int aResolution)
+        {
+            aResolution = 16;
+            return AppLayerError.Type.NoError;
+        }
+
+
+        public override AppLayerError.Type SetResolution(ProdMeasType aMeasureType, int aResolution)
+        {
+            if (aResolution != 16)
+            {
+                throw new Exception("ScDpSensorsSDP3xSDP8xxProduct.SetResolution: resolution of " + aResolution + "bit is not possible with the measurement '" + aMeasureType + "'.");
+            }
+            return AppLayerError.Type.NoError;
+        }
+
+
         public override AppLayerError.Type GetProductArticleCode(out String aArticleCode)
         {
             // Continuous measurement is stopped before the part name is read and is not restarted
@@ -415,7 +485,7 @@ namespace SensorViewer
                     }
 
                     // calculate "StartTimeOffset"
-                    tTimeZero = (TimeStampFormat != TimeStampFormatEnum.RelativeToFirstValue ? new DateTime(0) : tHpStopwatch.Now); // define base for possibly calculation of relative timestamps
+                    tTimeZero = (TimeStampFormat != TimeInfoFormat.Relative ? new DateTime(0) : tHpStopwatch.Now); // define base for possibly calculation of relative timestamps
                     // With relative timestamps, tTimeZero is now and the first interval starts
                     // near zero. Otherwise tTimeZero is tick 0 and the differences equal absolute
                     // clock times.

@@ -344,6 +344,78 @@ namespace SensorViewer
 
 
         /// <summary>
+        /// One sample as the measurement thread reads it: the macro runs in continuous mode until
+        /// the first interlaced row (flow, temperature, custom) arrives, then it is stopped again.
+        /// aChannel is 0, 1 or 2 like in GetMeasureInfo(int).
+        /// </summary>
+        public override AppLayerError.Type Measure(int aChannel, out MeasValue aMeasValue)
+        {
+            if ((aChannel < 0) || (aChannel >= _PossibleMeasurements.Count))
+            {
+                throw new System.Exception("ScErisSensorProduct.Measure: channel number is out of range.");
+            }
+            mDevice.StopContinuousMeasurement();
+            mDevice.ClearBuffer();
+            if (mMacroArguments == null)
+            {
+                mDevice.StartContMeasurementWithCommand(Convert.ToUInt16(MeasureThreadLoopDelayMs), mMacroAddress);
+            }
+            else
+            {
+                mDevice.StartContMeasurementWithParameter(Convert.ToUInt16(MeasureThreadLoopDelayMs), mMacroAddress, mMacroArguments);
+            }
+            try
+            {
+                DateTime lTimeout = DateTime.Now.AddMilliseconds(MeasureThreadLoopDelayMs + 1000);
+                uint lLost;
+                ushort lRemaining, lChannels;
+                short[] lData = mDevice.GetInterlacedBufferSigned(out lLost, out lRemaining, out lChannels);
+                while (lData.Length < 3)
+                {
+                    if (DateTime.Now > lTimeout)
+                    {
+                        throw new TimeoutException("ScErisSensorProduct.Measure: no measurement from the sensor cable.");
+                    }
+                    System.Threading.Thread.Sleep(10);
+                    lData = mDevice.GetInterlacedBufferSigned(out lLost, out lRemaining, out lChannels);
+                }
+                aMeasValue = new MeasValLin(((float)lData[aChannel] - (float)mOffset[aChannel]) / mScaleFactor[aChannel]);
+            }
+            finally
+            {
+                mDevice.StopContinuousMeasurement();
+            }
+            return AppLayerError.Type.NoError;
+        }
+
+
+        /// <summary>
+        /// The values are signed 16-bit numbers; the resolution cannot be changed.
+        /// </summary>
+        public override List<int> GetPossibleResolutions(ProdMeasType aMeasureType)
+        {
+            return new List<int> { 16 };
+        }
+
+
+        public override AppLayerError.Type GetResolution(ProdMeasType aMeasureType, out int aResolution)
+        {
+            aResolution = 16;
+            return AppLayerError.Type.NoError;
+        }
+
+
+        public override AppLayerError.Type SetResolution(ProdMeasType aMeasureType, int aResolution)
+        {
+            if (aResolution != 16)
+            {
+                throw new System.Exception("ScErisSensorProduct.SetResolution: resolution of " + aResolution + "bit is not possible with the measurement '" + aMeasureType + "'.");
+            }
+            return AppLayerError.Type.NoError;
+        }
+
+
+        /// <summary>
         /// Get the product article code (for Eris the calibration code).
         /// </summary>
         /// <param name="aArticleCode">Product article code (calibration code).</param>
@@ -510,9 +582,9 @@ namespace SensorViewer
                         mDevice.StartContMeasurementWithParameter(Convert.ToUInt16(MeasureThreadLoopDelayMs), mMacroAddress, mMacroArguments);
                     }
 
-                    // In Raw format the reference is tick zero, so timestamps are absolute clock
-                    // values; otherwise they count from the moment measurement started.
-                    if (TimeStampFormat == MeasEventData.eTimeStampFormat.Raw)
+                    // In Absolute format the reference is tick zero, so timestamps are absolute
+                    // clock values; otherwise they count from the moment measurement started.
+                    if (TimeStampFormat == TimeInfoFormat.Absolute)
                     {
                         lReferenceTime = new DateTime(0);
                     }

@@ -439,8 +439,8 @@ namespace SensorViewer {
 
 				intervalWatch.Start();
 				// get the start time
-				if (TimeStampFormat == MeasEventData.MeasTimeStampFormat.Relative) {
-					// With relative time stamps the start is tick zero, so relativeTime holds the
+				if (TimeStampFormat == TimeInfoFormat.Absolute) {
+					// With absolute time stamps the start is tick zero, so relativeTime holds the
 					// absolute time since that zero and not the time since the thread started.
 					startTime = new DateTime(0);
 				} else {

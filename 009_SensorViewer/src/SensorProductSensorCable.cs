@@ -3,19 +3,6 @@
  * link and protocol settings only through the one constructor, which forwards them to
  * SensorProductShdlc.
  */
-using System.Windows.Forms;
-using Melmevan.GasmeterRefDesign.AwareCloud.Json21;
-using Melmevan.GasmeterRefDesign.AwareCloud.Transmission;
-using Melmevan.GasmeterRefDesign.Common;
-using Melmevan.GasmeterRefDesign.Common.Extensions;
-using Melmevan.GasmeterRefDesign.DeviceManager;
-using Melmevan.GasmeterRefDesign.FileManager;
-using Melmevan.GasmeterRefDesign.Products;
-using Melmevan.GasmeterRefDesign.Properties;
-using Melmevan.Shdlc.Driver;
-using Melmevan.Shdlc.Driver.Commands;
-using Melmevan.Shdlc.Driver.Exceptions;
-using Melmevan.Shdlc.DummySlave;
 
 namespace SensorViewer
 {

@@ -13,7 +13,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Threading;
-using SensorCable;
 using Melmevan.SHDLC;
 using Melmevan.SHDLC.GasmeterRefDesign;
 
@@ -336,6 +335,79 @@ namespace SensorViewer
         }
 
         /// <summary>
+        /// Reads one channel from the board with the same device reads and unit conversion the
+        /// measurement thread uses. aChannel is a slot of the channel layout set up in Load.
+        /// </summary>
+        public override AppLayerError.Type Measure(int aChannel, out MeasValue aMeasValue)
+        {
+            if ((aChannel < 0) || (aChannel >= _MeasurementChannel.Length) || (_MeasurementChannel[aChannel] == null))
+            {
+                throw new Exception("ScGasMeterRefDesignProduct.Measure: the measure channel #" + aChannel + " is not available.");
+            }
+            ulong timeStamp;
+            float flow, gasrecK, gasrecCF, gasrecCFF;
+            double volume;
+            byte gasrecLut;
+            bool gasrecIsValid;
+            switch (((ShdlcGasMeterRefDesignProdMeasType)_MeasurementChannel[aChannel]).ID)
+            {
+                case ShdlcGasMeterRefDesignProdMeasureID.FlowDevice:
+                    _Device.ReadFlow(out timeStamp, out flow);
+                    aMeasValue = new MeasValLin(flow);
+                    break;
+                case ShdlcGasMeterRefDesignProdMeasureID.FlowUser:
+                    _Device.ReadFlow(out timeStamp, out flow);
+                    aMeasValue = new MeasValLin((float)ConvertUnit(_DeviceFlowUnit, UserUnitCodeFlow, flow));
+                    break;
+                case ShdlcGasMeterRefDesignProdMeasureID.VolumeDevice:
+                    _Device.ReadVolume(out timeStamp, out volume);
+                    aMeasValue = new MeasValLin((float)volume);
+                    break;
+                case ShdlcGasMeterRefDesignProdMeasureID.VolumeUser:
+                    _Device.ReadVolume(out timeStamp, out volume);
+                    aMeasValue = new MeasValLin((float)ConvertUnit(_DeviceVolumeUnit, UserUnitCodeVolume, volume));
+                    break;
+                case ShdlcGasMeterRefDesignProdMeasureID.GasRec_K:
+                    _Device.ReadGasRecognitionSignals(out timeStamp, out gasrecK, out gasrecCF, out gasrecCFF, out gasrecLut, out gasrecIsValid);
+                    aMeasValue = new MeasValLin(gasrecK);
+                    break;
+                case ShdlcGasMeterRefDesignProdMeasureID.GasRec_CF:
+                    _Device.ReadGasRecognitionSignals(out timeStamp, out gasrecK, out gasrecCF, out gasrecCFF, out gasrecLut, out gasrecIsValid);
+                    aMeasValue = new MeasValLin(gasrecCF);
+                    break;
+                case ShdlcGasMeterRefDesignProdMeasureID.GasRec_LUT:
+                    _Device.ReadGasRecognitionSignals(out timeStamp, out gasrecK, out gasrecCF, out gasrecCFF, out gasrecLut, out gasrecIsValid);
+                    aMeasValue = new MeasValTick(gasrecLut);
+                    break;
+                case ShdlcGasMeterRefDesignProdMeasureID.UsedGas:
+                    aMeasValue = new MeasValTxt(IsGasTypeAir() ? "Air" : "Nat. Gas");
+                    break;
+                default:
+                    throw new Exception("ScGasMeterRefDesignProduct.Measure: unknown measure type.");
+            }
+            return AppLayerError.Type.NoError;
+        }
+
+        /// <summary>
+        /// The board reports floating-point values; it has no resolution setting, so the list is
+        /// empty and Get/SetResolution throw.
+        /// </summary>
+        public override List<int> GetPossibleResolutions(ProdMeasType aMeasureType)
+        {
+            return new List<int>();
+        }
+
+        public override AppLayerError.Type GetResolution(ProdMeasType aMeasureType, out int aResolution)
+        {
+            throw new Exception("ScGasMeterRefDesignProduct.GetResolution: the gas meter board has no resolution setting.");
+        }
+
+        public override AppLayerError.Type SetResolution(ProdMeasType aMeasureType, int aResolution)
+        {
+            throw new Exception("ScGasMeterRefDesignProduct.SetResolution: the gas meter board has no resolution setting.");
+        }
+
+        /// <summary>
         /// This method get the type of sensor used in sample.
         /// </summary>
         /// <returns></returns>
@@ -511,11 +583,11 @@ namespace SensorViewer
             //
             try
             {
-                // Passed by ref to ReadFlow along with the float; only flowCounterFloat is used
+                // Filled by ReadFlow along with the float; only flowCounterFloat is used
                 // after the read.
                 ulong flowCounterInt = 0;       // not used for now
                 float flowCounterFloat = 0;
-                // Supplies the timestamps when TimeStampFormat is Local.
+                // Supplies the timestamps when TimeStampFormat is Absolute.
                 DateTimePrecise timer = new DateTimePrecise(10);
                 MeasEventData measEventData;
                 // Counts only emitted samples, starting at 0; passes that wait for new data do not
@@ -616,7 +688,7 @@ namespace SensorViewer
                     currentVolCntr = volumeCounterInt;
 
                     // get flow
-                    _Device.ReadFlow(ref flowCounterInt, ref flowCounterFloat);
+                    _Device.ReadFlow(out flowCounterInt, out flowCounterFloat);
 
                     // get gas recognition signals
                     _Device.ReadGasRecognitionSignals(out gasrecLutCntr, out gasrecFlow, out gasrecVolume, out gasrecK, out gasrecGasType, out gasrecIsValid);
@@ -653,9 +725,9 @@ namespace SensorViewer
                     double volumeUser = ConvertUnit(_DeviceVolumeUnit, UserUnitCodeVolume, currentVolFloat);
                     // process timestamp
                     DateTime currentTime;
-                    // Local uses the host timer. Any other format builds the timestamp from the
-                    // device volume counter.
-                    if (TimeStampFormat == TimeStampFormat.Local)          // TimeStampFormat.UTC and TimeStampFormat.Local currently treated the same way (as Local).
+                    // Absolute uses the host timer. Relative builds the timestamp from the device
+                    // volume counter.
+                    if (TimeStampFormat == TimeInfoFormat.Absolute)
                     {
                         currentTime = timer.Now;
                     }
@@ -794,9 +866,10 @@ namespace SensorViewer
                 // Only these gas volume units are accepted on either side; any other unit throws
                 // before the gas condition scaling.
                 case Unit.UnitEnum.normLiter:
-                case Unit.UnitEnum.stdLiter:
-                case Unit.UnitEnum.sccm:
-                case Unit.UnitEnum.scc:
+                case Unit.UnitEnum.StandardLiterT20P1013:
+                case Unit.UnitEnum.StandardLiterT15P1013:
+                case Unit.UnitEnum.StandardLiterT25P1013:
+                case Unit.UnitEnum.StandardLiterUserDefined:
                     break;
                 default:
                     throw new Exception("ShdlcGasMeterRefDesignProduct.ConvertUnit: converstion is not possible if input unit is not a volume for gas (or function not ready for given enum value).");
@@ -804,9 +877,10 @@ namespace SensorViewer
             switch (aOutputUnit.Unit.Val)
             {
                 case Unit.UnitEnum.normLiter:
-                case Unit.UnitEnum.stdLiter:
-                case Unit.UnitEnum.sccm:
-                case Unit.UnitEnum.scc:
+                case Unit.UnitEnum.StandardLiterT20P1013:
+                case Unit.UnitEnum.StandardLiterT15P1013:
+                case Unit.UnitEnum.StandardLiterT25P1013:
+                case Unit.UnitEnum.StandardLiterUserDefined:
                     break;
                 default:
                     throw new Exception("ShdlcGasMeterRefDesignProduct.ConvertUnit: converstion is not possible if output unit is not a volume for gas (or function not ready for given enum value).");

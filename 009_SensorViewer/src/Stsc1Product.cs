@@ -148,6 +148,40 @@ namespace SensorViewer
             return rc;
         }
 
+        /// <summary>
+        /// All temperature IDs share one resolution of 11 to 14 bits, the range TaifunSensor
+        /// accepts for temperature.
+        /// </summary>
+        public override List<int> GetPossibleResolutions(ProdMeasType aMeasureType)
+        {
+            if (_PossibleMeasurements.Find(aMeasureType.IsEqual) == null)
+            {
+                throw (new Exception("Stsc1Product.GetPossibleResolutions: unknown measurement type '" + aMeasureType.ToString() + "'."));
+            }
+            return new List<int>(new int[] { 11, 12, 13, 14 });
+        }
+
+        public override AppLayerError.Type GetResolution(ProdMeasType aMeasureType, out int aResolution)
+        {
+            aResolution = _CurrentResolutions[((TaifunProdMeasType)aMeasureType).ID];
+            return AppLayerError.Type.NoError;
+        }
+
+        /// <summary>
+        /// Only the stored value is changed; the next measurement sends it to the chip.
+        /// </summary>
+        public override AppLayerError.Type SetResolution(ProdMeasType aMeasureType, int aResolution)
+        {
+            if (!GetPossibleResolutions(aMeasureType).Contains(aResolution))
+            {
+                throw (new Exception("Stsc1Product.SetResolution: resolution of " + aResolution + "bit is not possible with the measurement '" + aMeasureType.ToString() + "'."));
+            }
+            _CurrentResolutions[TaifunProdMeasureID.TempMeasTickST] = aResolution;
+            _CurrentResolutions[TaifunProdMeasureID.TempMeasCelsius] = aResolution;
+            _CurrentResolutions[TaifunProdMeasureID.TempMeasFahrenheit] = aResolution;
+            return AppLayerError.Type.NoError;
+        }
+
         public override AppLayerError.Type GetProductSerial(out ulong aSerial)
         {
             return ((TaifunSensor)Sensor).GetChipSerial(out aSerial);
@@ -204,14 +238,14 @@ namespace SensorViewer
 
                 SWInterval.Start();             
 
-                if (TimeStampFormat == MeasEventData.TimeStampFormatEnum.AbsTimeWithDecisecs)
+                if (TimeStampFormat == TimeInfoFormat.Relative)
                     WhenMeasStartAbsolute = DTNow.Now;
                 else
                     WhenMeasStartAbsolute = new DateTime(0);
 
                 // Saves the register contents before sampling starts. The loop and the finally
                 // block restore them from this copy.
-                if (((TaifunSensor)Sensor).BackupRegisters() != MidenoError.Type.NoError)
+                if (((TaifunSensor)Sensor).BackupRegisters() != AppLayerError.Type.NoError)
                 {
                     Error = true;
                 }
@@ -251,7 +285,7 @@ namespace SensorViewer
                             // even if its read works.
                             if (rc != AppLayerError.Type.NoError || RegisterAreCurrentlyChanged)
                             {
-                                if (((TaifunSensor)Sensor).RestoreRegisters() != MidenoError.Type.NoError)
+                                if (((TaifunSensor)Sensor).RestoreRegisters() != AppLayerError.Type.NoError)
                                 {
                                     RegisterAreCurrentlyChanged = true;
                                 }

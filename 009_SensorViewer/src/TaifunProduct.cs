@@ -428,9 +428,9 @@ namespace SensorViewer
 
                 DateTime myTimeStampStart;        // First timestamp as a reference - value from DateTime.Now.Ticks.
 
-                // In FirstTimestampAsRef mode nothing is subtracted, so myClockSpan holds absolute
-                // time. In other modes each sample's time is the span since the thread started.
-                if (TimeStampFormat == MeasureDataEvent.TimeStampFormatType.FirstTimestampAsRef)
+                // In Absolute mode nothing is subtracted, so myClockSpan holds absolute time. In
+                // Relative mode each sample's time is the span since the thread started.
+                if (TimeStampFormat == TimeInfoFormat.Absolute)
                 {
                     myTimeStampStart = new DateTime(0);
                 }

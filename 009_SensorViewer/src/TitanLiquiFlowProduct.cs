@@ -7,7 +7,6 @@
  * on channel 0. Before the measuring thread starts, the heater settings are written to the sensor
  * in a fixed order.
  */
-using MelmevanLib;
 using System;
 
 namespace SensorViewer

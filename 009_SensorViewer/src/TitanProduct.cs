@@ -447,7 +447,7 @@ namespace SensorViewer {
                 lLoopTime.Start();
                 // In relative mode the timestamps count from the measurement start. Otherwise a
                 // zero DateTime is subtracted, so the sample time is the absolute current time.
-                if (TimeStampFormat == TimeStampFormat.RelativeToStart) {
+                if (TimeStampFormat == TimeInfoFormat.Relative) {
                     lMeasureStartTime = lDateTimePrecise.Now;
                 } else {
                     lMeasureStartTime = new DateTime(0L);

@@ -102,7 +102,7 @@ namespace SensorViewer
             }
 
             // Back-up the sensor registers
-            Sensor.BackupRegisters();
+            ((TitanSensor)Sensor).BackupRegisters();
 
             // Get the measurement identifier
             TitanSdp6xxProdMeasureID measId = MeasChNbrToTitanSdp6xxProdMeasId(aChannel);
@@ -134,7 +134,7 @@ namespace SensorViewer
             }
 
             // Restore the sensor registers
-            Sensor.RestoreRegisters();
+            ((TitanSensor)Sensor).RestoreRegisters();
 
             // Retrun the error status
             return error;
@@ -196,7 +196,7 @@ namespace SensorViewer
                     aMeasureInfo.ProdMeasType = aMeasurement;
 
                     // Get the scale factor for the flow
-                    error = Sensor.GetScaleFactorFlow(out ScalingFactorFlow);
+                    error = ((TitanSensor)Sensor).GetScaleFactorFlow(out ScalingFactorFlow);
                     // The limits follow from the signed 16-bit range divided by the scale factor;
                     // both operands are integers, so the division truncates toward zero. For
                     // example, a factor of 60 gives -32768/60 = -546 and 32767/60 = 546. A factor
@@ -208,7 +208,7 @@ namespace SensorViewer
                         // The pascal unit code is taken from the sensor's own unit read and
                         // replaces the whole UnitCode object, instead of setting its parts as the
                         // other two cases do.
-                        error = Sensor.GetFlowUnit(out unit);
+                        error = ((TitanSensor)Sensor).GetFlowUnit(out unit);
                         if (error == AppLayerError.Type.NoError)
                         {
                             aMeasureInfo.UnitCode = unit;
@@ -231,7 +231,7 @@ namespace SensorViewer
                     aMeasureInfo.ProdMeasType = aMeasurement;
 
                     // Get the scale factor for the flow
-                    error = Sensor.GetScaleFactorFlow(out ScalingFactorFlow);
+                    error = ((TitanSensor)Sensor).GetScaleFactorFlow(out ScalingFactorFlow);
                     // The integer limits are the same as in the pascal case, scaled by 0.0040186,
                     // the reciprocal of the 248.84 pascal per inch of water below; a factor of 60
                     // gives about -2.194 to 2.194. Here the unit code is fixed rather than read
@@ -565,7 +565,7 @@ namespace SensorViewer
                 // The reference is subtracted from every sample time: a zero-tick DateTime leaves
                 // absolute times unchanged, while capturing Now makes relative times start near
                 // zero, so a sample taken 1.5 s after start is stamped 1.5 s.
-                if (TimeStampFormat == Signal.TimeFormatEnum.Absolute)
+                if (TimeStampFormat == TimeInfoFormat.Absolute)
                 {
                     SynchroDateTimeRef = new DateTime(0);
                 }
@@ -575,7 +575,7 @@ namespace SensorViewer
                 }
 
                 // Back-up registers
-                if (Sensor.BackupRegisters() != AppLayerError.Type.NoError)
+                if (((TitanSensor)Sensor).BackupRegisters() != AppLayerError.Type.NoError)
                 {
                     // A failed backup also counts as an initialisation failure and stops the
                     // thread before any measurement.
@@ -677,7 +677,7 @@ namespace SensorViewer
                         if ((AppErrCode != AppLayerError.Type.NoError) || LastMeasureError)
                         {
                             // Restore the last register
-                            if (Sensor.RestoreRegisters() != AppLayerError.Type.NoError)
+                            if (((TitanSensor)Sensor).RestoreRegisters() != AppLayerError.Type.NoError)
                             {
                                 // LastMeasureError remembers a failed restore; while it is set,
                                 // the restore is retried on every following pass, even a
@@ -767,7 +767,7 @@ namespace SensorViewer
             finally
             {
                 // Clear the variable flags
-                Sensor.RestoreRegisters();
+                ((TitanSensor)Sensor).RestoreRegisters();
                 // Cleared last, so the running flag drops only after the register restore has been
                 // attempted.
                 _MeasureThreadRunning = false;
@@ -785,7 +785,7 @@ namespace SensorViewer
             AppLayerError.Type error = AppLayerError.Type.NoError;
 
             // First set up the chip for a master hold measurement
-            error = Sensor.SetupChipForMasterholdMeasurement();
+            error = ((TitanSensor)Sensor).SetupChipForMasterholdMeasurement();
             // Linearization is set only after the master hold setup succeeds; a failure there is
             // returned and linearization is left untouched.
             if (error == AppLayerError.Type.NoError)
@@ -799,7 +799,7 @@ namespace SensorViewer
                     // factor applied in MeasureGetMeasurand; raw ticks turn it off.
                     case TitanSdp6xxProdMeasureID.DpMeasLinInchWater:
                         // Use linearization function
-                        error = Sensor.EnableFlowLinearization();
+                        error = ((TitanSensor)Sensor).EnableFlowLinearization();
 
                         // Exit the case
                         break;
@@ -808,7 +808,7 @@ namespace SensorViewer
                     case TitanSdp6xxProdMeasureID.DpMeasTickRaw:
 
                         // Do not use the linearization function
-                        error = Sensor.DisableFlowLinearization();
+                        error = ((TitanSensor)Sensor).DisableFlowLinearization();
 
                         // Exit the case
                         break;
@@ -848,7 +848,7 @@ namespace SensorViewer
                     ushort RawScalingFactorFlow;
 
                     // Get scale factor for flowrate at different measurements modes
-                    error = Sensor.GetScaleFactorFlow(out RawScalingFactorFlow);
+                    error = ((TitanSensor)Sensor).GetScaleFactorFlow(out RawScalingFactorFlow);
                     if (error == AppLayerError.Type.NoError)
                     {
                         // Set the scaling factor variable
@@ -894,7 +894,7 @@ namespace SensorViewer
                 case TitanSdp6xxProdMeasureID.DpMeasTickRaw:
 
                     // Send continous measurement flow command
-                    error = Sensor.SendMeasureCommand(TitanSensor.TitanMeasureID.FlowMeas);
+                    error = ((TitanSensor)Sensor).SendMeasureCommand(TitanSensor.TitanMeasureID.FlowMeas);
 
                     // Exit the case
                     break;
@@ -934,7 +934,7 @@ namespace SensorViewer
                     aMeasValue = new MeasValLin(0);
 
                     // Get volume flow information
-                    error = Sensor.ReadMeasurand(out RawData);
+                    error = ((TitanSensor)Sensor).ReadMeasurand(out RawData);
 
                     // Check error code
                     if (error == AppLayerError.Type.NoError)
@@ -966,7 +966,7 @@ namespace SensorViewer
                     aMeasValue = new MeasValLin(0);
 
                     // Get volume flow information
-                    error = Sensor.ReadMeasurand(out RawData);
+                    error = ((TitanSensor)Sensor).ReadMeasurand(out RawData);
 
                     // Check error code
                     if (error == AppLayerError.Type.NoError)
@@ -996,7 +996,7 @@ namespace SensorViewer
                     aMeasValue = new MeasValTick(0);
 
                     // Get volume flow information
-                    error = Sensor.ReadMeasurand(out RawData);
+                    error = ((TitanSensor)Sensor).ReadMeasurand(out RawData);
 
                     // Check error code
                     if (error == AppLayerError.Type.NoError)

@@ -1,7 +1,5 @@
 namespace SensorViewer
 {
-    using GasmeterRefDesign;
-    using SHDLC;
     using SignalProcessing;
     using System;
     using System.Collections.Generic;
@@ -129,6 +127,67 @@ namespace SensorViewer
             return ((ZimbaCO2Sensor)this.Sensor).ReadSerialNumber(out aSerial);
         }
 
+        /// <summary>
+        /// The module sends its serial number as text; it is parsed as a decimal number, so a
+        /// serial with other characters throws a FormatException.
+        /// </summary>
+        public override AppLayerError.Type GetProductSerial(out ulong aSerial)
+        {
+            string aSerialString;
+            aSerial = 0;
+            AppLayerError.Type result = GetProductSerialString(out aSerialString);
+            if (result == AppLayerError.Type.NoError)
+            {
+                aSerial = UInt64.Parse(aSerialString.Trim('\0', ' '));
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Reads the module's latest values, as the measurement thread does, and returns the one
+        /// the channel's measurement names.
+        /// </summary>
+        public override AppLayerError.Type Measure(int aChannel, out MeasValue aMeasValue)
+        {
+            if ((aChannel < 0) || (aChannel >= _MeasurementChannel.Length) || (_MeasurementChannel[aChannel] == null))
+            {
+                throw new Exception("ZimbaCO2SensorProduct.Measure: the measure channel #" + aChannel.ToString() + " is not enabled.");
+            }
+            float aPressure, aTemp, aRelHum, aCo2, aPeakCo2, aPeakRef;
+            AppLayerError.Type result = ((ZimbaCO2Sensor)this.Sensor).ReadMeasuredValue(out aPressure, out aTemp, out aRelHum, out aCo2, out aPeakCo2, out aPeakRef);
+            switch (((ZimbaCO2SensorProdMeasType)_MeasurementChannel[aChannel]).ID)
+            {
+                case ZimbaCO2SensorProdMeasureID.CO2ConcentrationPpm: aMeasValue = new MeasValLin(aCo2); break;
+                case ZimbaCO2SensorProdMeasureID.TemperatureC: aMeasValue = new MeasValLin(aTemp); break;
+                case ZimbaCO2SensorProdMeasureID.HumidityPercent: aMeasValue = new MeasValLin(aRelHum); break;
+                case ZimbaCO2SensorProdMeasureID.PressurePa: aMeasValue = new MeasValLin(aPressure); break;
+                case ZimbaCO2SensorProdMeasureID.PeakCo2: aMeasValue = new MeasValLin(aPeakCo2); break;
+                case ZimbaCO2SensorProdMeasureID.PeakRef: aMeasValue = new MeasValLin(aPeakRef); break;
+                default:
+                    throw new Exception("ZimbaCO2SensorProduct.Measure: unknown ZimbaCO2SensorProdMeasureID enum.");
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// The module reports floating-point values; it has no resolution setting, so the list is
+        /// empty and Get/SetResolution throw.
+        /// </summary>
+        public override List<int> GetPossibleResolutions(ProdMeasType aMeasureType)
+        {
+            return new List<int>();
+        }
+
+        public override AppLayerError.Type GetResolution(ProdMeasType aMeasureType, out int aResolution)
+        {
+            throw new Exception("ZimbaCO2SensorProduct.GetResolution: the CO2 module has no resolution setting.");
+        }
+
+        public override AppLayerError.Type SetResolution(ProdMeasType aMeasureType, int aResolution)
+        {
+            throw new Exception("ZimbaCO2SensorProduct.SetResolution: the CO2 module has no resolution setting.");
+        }
+
         public string GetFirmwareVersion()
         {
             var aMajorFwVers = 0;
@@ -232,9 +291,9 @@ namespace SensorViewer
               Stopwatch aSw = new Stopwatch();
               aSw.Start();
               DateTime aStartDateTime;
-              // In relative mode timestamps are the time elapsed since start. Otherwise the start
-              // time is added back, so the stamp is the wall-clock time of the sample.
-              if (TimeStampFormat == TimeStampFormatEnum.RelativeToMeasurementStart)
+              // In relative mode timestamps are the time elapsed since start. In absolute mode the
+              // start is tick zero, so the stamp is the wall-clock time of the sample.
+              if (TimeStampFormat == TimeInfoFormat.Absolute)
                   aStartDateTime = new DateTime(0);
               else
                   aStartDateTime = aDateTimePreciseTimeStumpCalculation.Now;
