@@ -1,0 +1,46 @@
+/* Stand-in for Windows' Kernel32.dll, as far as KernelHelper (008) declares it: LoadLibrary and
+ * GetLastError. Built as libKernel32.so; a dllmap next to Melmevan.SHDLC.dll points the
+ * Kernel32.dll imports here. LoadLibrary dlopens the unpacked driver globally, so a later
+ * DllImport of the driver's name finds it by its soname. The path comes with Windows separators:
+ * the backslashes are turned into slashes one by one from the left (the unpack code may have
+ * written "x64\ShdlcDriver.dll" as a file name or as a folder and file), the first path that
+ * exists is loaded. */
+#define _GNU_SOURCE
+#include <dlfcn.h>
+#include <stdint.h>
+#include <stdio.h>
+#include <string.h>
+#include <unistd.h>
+
+static __thread uint32_t last_error;
+
+enum { ERROR_MOD_NOT_FOUND = 126, ERROR_BAD_EXE_FORMAT = 193 };
+
+__attribute__((visibility("default"))) void *LoadLibrary(const char *path)
+{
+    char p[4096];
+    if (!path || strlen(path) >= sizeof p) { last_error = ERROR_MOD_NOT_FOUND; return NULL; }
+    int n = 0;
+    for (const char *c = path; *c; c++) n += *c == '\\';
+    for (int k = n; k >= 0; k--) {
+        int turned = 0;
+        size_t j = 0;
+        for (const char *c = path; *c; c++) {
+            char ch = *c == '\\' && turned < k ? (turned++, '/') : *c;
+            if (ch == '/' && j > 0 && p[j - 1] == '/') continue;     /* "dir\\x64" gives one separator */
+            p[j++] = ch;
+        }
+        p[j] = 0;
+        if (access(p, F_OK) != 0) continue;
+        void *h = dlopen(p, RTLD_NOW | RTLD_GLOBAL);
+        if (!h) { fprintf(stderr, "LoadLibrary: %s\n", dlerror()); last_error = ERROR_BAD_EXE_FORMAT; }
+        return h;
+    }
+    last_error = ERROR_MOD_NOT_FOUND;
+    return NULL;
+}
+
+__attribute__((visibility("default"))) uint32_t GetLastError(void)
+{
+    return last_error;
+}
