@@ -818,10 +818,13 @@ EXPORT uint32_t IowKitWrite(uint32_t h, uint32_t pipe, const uint8_t *buf, uint6
     return rc;
 }
 
-/* Answers are queued at once, so an empty queue means the read timeout has passed. */
+/* Answers are queued at once, so an empty queue means the read timeout has passed. Each input
+ * report takes a USB frame (1 ms), which paces the measurement loops as the stick does. */
 EXPORT uint32_t IowKitRead(uint32_t h, uint32_t pipe, uint8_t *buf, uint64_t len)
 {
     uint32_t rc = 0;
+    struct timespec frame = { 0, 1000000 };
+    nanosleep(&frame, NULL);
     pthread_mutex_lock(&mtx);
     if (opened && h == HANDLE && pipe == 1 && buf && len >= 8 && fcount > 0) {
         memcpy(buf, fifo[fhead], 8);
