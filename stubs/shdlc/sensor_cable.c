@@ -35,6 +35,23 @@ static void put_text(uint16_t *w, const char *s, int words)    /* two characters
     }
 }
 
+/* Titan registers as the project reads them: user register bits 4-6 calibration field, advanced
+ * user register bit 1 master hold disabled and bits 9-11 resolution (flow from 9 bit, temperature
+ * from 6 bit). The cable's settings follow what is written there and vice versa. */
+static void titan_from_regs(sim_cable *c)
+{
+    c->calib_field = (uint8_t)(c->regs[0] >> 4 & 7);
+    c->bus_mode = (uint8_t)(c->regs[1] >> 1 & 1);
+    c->resolution = (uint8_t)((c->regs[1] >> 9 & 7) + (c->meas_type == 1 ? 6 : 9));
+}
+
+static void titan_to_regs(sim_cable *c)
+{
+    int r = c->resolution - (c->meas_type == 1 ? 6 : 9);
+    c->regs[0] = (uint16_t)((c->regs[0] & ~0x0070) | c->calib_field << 4);
+    c->regs[1] = (uint16_t)((c->regs[1] & ~0x0E02) | c->bus_mode << 1 | (r >= 0 && r <= 7 ? r << 9 : c->regs[1] & 0x0E00));
+}
+
 /* Power-up state of the cable and its sensor's memory. */
 static void setup(sim_dev *d)
 {
@@ -52,8 +69,8 @@ static void setup(sim_dev *d)
         for (int f = 0; f < 5; f++) {
             uint16_t *e = c->eeprom + f * 0x300;
             e[0x2B6] = scale[f]; e[0x2B7] = 0x0845; e[0x2B8] = 0; e[0x2B9] = 0x0A32;
-            e[0x2BD] = 200; e[0x2BE] = 0;
-            e[0x2C0] = (uint16_t)(0x0100 | f << 4); e[0x2C1] = 0x0003; e[0x2C2] = 0x0000;
+            e[0x2BD] = 10; e[0x2BE] = 0;
+            e[0x2C0] = 0x0200; e[0x2C1] = 0x0A00; e[0x2C2] = 0x0000;   /* default user / adv. user registers */
             e[0x2E0] = 0x0000; e[0x2E1] = 0x0000; e[0x2E2] = 0x0000;
             e[0x2E4] = 0; e[0x2E5] = 0; e[0x2E6] = (uint16_t)(serial >> 16); e[0x2E7] = (uint16_t)serial;
             put_text(e + 0x2E8, "SIM-LF-04", 10);
@@ -62,6 +79,7 @@ static void setup(sim_dev *d)
         }
         uint16_t r[7] = { c->eeprom[0x2C0], c->eeprom[0x2C1], c->eeprom[0x2C2], c->eeprom[0x2E0], 0x0A04, c->eeprom[0x2E1], c->eeprom[0x2E2] };
         memcpy(c->regs, r, sizeof r);
+        titan_from_regs(c);
     } else if (phy == PHY_ATLAS) {
         uint16_t *e = c->eeprom;   /* index = address - 0x3000 */
         e[0x1E1] = 140; e[0x1E2] = 32000; e[0x1E3] = 0x0148;
@@ -116,14 +134,17 @@ static void sample(sim_dev *d, int64_t t, int16_t row[3])
                   * (1 + 0.2 * sin(2 * M_PI * s / 20)) + (c->phy == PHY_SDP3X ? 0.1 : 0.05) * na * noise(c);
     if (c->phy == PHY_TITAN && c->heater_mode == 0) flow = 0.05 * noise(c);  /* no heater, no flow signal */
     double value;
-    if (c->meas_type == 1) value = temp * (c->phy == PHY_TITAN ? c->eeprom[c->calib_field * 0x300 + 0x2BD] : 200);
+    if (c->meas_type == 1 && c->phy == PHY_TITAN)      /* linearized: the field's temperature scale */
+        value = c->linearization ? temp * c->eeprom[c->calib_field * 0x300 + 0x2BD] : 8000 + 50 * temp;
+    else if (c->meas_type == 1) value = temp * 200;
     else if (c->meas_type == 2) value = (c->voltage ? 2500 : 1650) + 3 * noise(c);   /* ADC0 input, mV */
     else if (!c->linearization && (c->phy == PHY_TITAN || c->phy == PHY_ATLAS))
         value = 16384 + 2000 * sqrt(fabs(flow)) * (flow < 0 ? -1 : 1);             /* raw sensor ticks */
     else value = flow * scale_factor(c);
     if (c->phy == PHY_ATLAS && c->meas_type == 0 && c->linearization) value += offset(c);
     uint16_t v = (uint16_t)(value >= 65535 ? 65535 : value <= -32768 ? -32768 : lround(value));
-    if (c->phy == PHY_TITAN) v &= (uint16_t)(0xFFFF << (16 - c->resolution));   /* resolution in bits */
+    if (c->phy == PHY_TITAN && c->meas_type == 0 && c->resolution >= 9)
+        v &= (uint16_t)(0xFFFF << (16 - c->resolution));                          /* flow resolution in bits */
     row[0] = (int16_t)v;
     row[1] = clamp16(temp * 200);
     row[2] = c->phy == PHY_SDP3X ? (int16_t)scale_factor(c) : 0;   /* SDP: scale factor word, else status */
@@ -237,7 +258,14 @@ SET8(SetFactorySettings, factory_settings, 3)
 GET8(GetHeaterMode, heater_mode)
 SET8(SetHeaterMode, heater_mode, 2)
 GET8(GetBusMode, bus_mode)
-SET8(SetBusMode, bus_mode, 1)
+API uint32_t SetBusMode(uint32_t h, uint8_t a, uint8_t v)
+{
+    CABLE(h, a);
+    if (v > 1) return fin(d, ST_OUT_OF_RANGE, 1);
+    c->bus_mode = v;
+    if (c->phy == PHY_TITAN) titan_to_regs(c);
+    return fin(d, 0, 1);
+}
 GET8(GetCalibField, calib_field)
 
 API uint32_t SetCalibField(uint32_t h, uint8_t a, uint8_t v)
@@ -245,14 +273,16 @@ API uint32_t SetCalibField(uint32_t h, uint8_t a, uint8_t v)
     CABLE(h, a);
     if (v > 4 || (c->phy == PHY_TITAN && c->eeprom[v * 0x300 + 0x2F8] == 0xFFFF)) return fin(d, ST_OUT_OF_RANGE, 1);
     c->calib_field = v;
+    if (c->phy == PHY_TITAN) titan_to_regs(c);
     return fin(d, 0, 1);
 }
 
 API uint32_t SetResolution(uint32_t h, uint8_t a, uint8_t v)
 {
     CABLE(h, a);
-    if (v < 9 || v > 16) return fin(d, ST_OUT_OF_RANGE, 1);
+    if (v < 6 || v > 16) return fin(d, ST_OUT_OF_RANGE, 1);
     c->resolution = v;
+    if (c->phy == PHY_TITAN) titan_to_regs(c);
     return fin(d, 0, 1);
 }
 
@@ -518,6 +548,7 @@ API uint32_t WriteSensorRegister(uint32_t h, uint8_t a, uint8_t reg, uint16_t v)
     int n = c->phy == PHY_TITAN ? 7 : c->phy == PHY_ATLAS ? 20 : 0;
     if (!e && reg >= n) e = ST_OUT_OF_RANGE;
     if (!e) c->regs[reg] = v;
+    if (!e && c->phy == PHY_TITAN) titan_from_regs(c);
     return fin(d, e, 3);
 }
 
@@ -529,9 +560,10 @@ API uint32_t SensorSoftReset(uint32_t h, uint8_t a)
         sim_stop_measurement(d);
         c->backdoor = 0;
         if (c->phy == PHY_TITAN) {      /* registers reload their defaults from the EEPROM */
-            uint16_t *f = c->eeprom + c->calib_field * 0x300;
+            uint16_t *f = c->eeprom;     /* default registers at 0x2C0-0x2C2 / 0x2E0-0x2E2 */
             c->regs[0] = f[0x2C0]; c->regs[1] = f[0x2C1]; c->regs[2] = f[0x2C2];
             c->regs[3] = f[0x2E0]; c->regs[5] = f[0x2E1]; c->regs[6] = f[0x2E2];
+            titan_from_regs(c);
         }
     }
     return fin(d, e, 0);
@@ -580,8 +612,9 @@ static uint32_t start_cont(sim_dev *d, sim_cable *c, uint16_t interval, uint16_t
 static uint32_t op_start(sim_dev *d, sim_cable *c, op_t *o)
 {
     if (o->a[1] != 0xFFFF) {    /* with resolution */
-        if (o->a[1] < 9 || o->a[1] > 16) return ST_OUT_OF_RANGE;
+        if (o->a[1] < 6 || o->a[1] > 16) return ST_OUT_OF_RANGE;
         c->resolution = (uint8_t)o->a[1];
+        if (c->phy == PHY_TITAN) titan_to_regs(c);
     }
     return start_cont(d, c, (uint16_t)o->a[0], (uint16_t)o->a[2], 0);
 }
