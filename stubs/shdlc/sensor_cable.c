@@ -200,7 +200,7 @@ static uint32_t open_cable(uint32_t h, uint8_t a, sim_dev **dp, sim_cable **cp)
 
 /* Calls with an address type: 0 one cable, 1 broadcast to all cables (no answer, the result of
  * each is kept), 2 fetch that kept result from one cable. */
-typedef struct { uint32_t a[3]; const uint8_t *p; uint8_t plen; sim_reply r; } op_t;
+typedef struct { uint32_t a[3]; sim_reply r; } op_t;
 typedef uint32_t (*op_fn)(sim_dev *d, sim_cable *c, op_t *o);
 
 static uint32_t run(uint32_t h, uint8_t at, uint8_t slave, op_fn fn, op_t *o, int nbytes)
@@ -621,7 +621,7 @@ static uint32_t op_start(sim_dev *d, sim_cable *c, op_t *o)
 
 static uint32_t op_trigger(sim_dev *d, sim_cable *c, op_t *o) { (void)o; return start_cont(d, c, c->cont.interval, c->cont.command, 0); }
 
-#define START(h, at, a, interval, res, cmd) do { op_t o = { { interval, res, cmd }, NULL, 0, { 0 } }; return run(h, at, a, op_start, &o, 6); } while (0)
+#define START(h, at, a, interval, res, cmd) do { op_t o = { { interval, res, cmd } }; return run(h, at, a, op_start, &o, 6); } while (0)
 
 API uint32_t StartContinuousMeasurement(uint32_t h, uint8_t at, uint8_t a, uint16_t iv) { START(h, at, a, iv, 0xFFFF, 0); }
 API uint32_t StartContMeasurementWithResolution(uint32_t h, uint8_t at, uint8_t a, uint16_t iv, uint8_t res) { START(h, at, a, iv, res, 0); }
@@ -632,7 +632,7 @@ API uint32_t StartContMeasurementWithParameterAdv(uint32_t h, uint8_t at, uint8_
 
 API uint32_t TriggerContinuousMeasurement(uint32_t h, uint8_t at, uint8_t a)
 {
-    op_t o = { { 0 }, NULL, 0, { 0 } };
+    op_t o = { { 0 } };
     return run(h, at, a, op_trigger, &o, 0);
 }
 
@@ -665,13 +665,13 @@ static uint32_t op_stop(sim_dev *d, sim_cable *c, op_t *o) { (void)c; (void)o; s
 
 API uint32_t StopContinuousMeasurement(uint32_t h, uint8_t at, uint8_t a)
 {
-    op_t o = { { 0 }, NULL, 0, { 0 } };
+    op_t o = { { 0 } };
     return run(h, at, a, op_stop, &o, 0);
 }
 
 API uint32_t StopContinuousMeasurementWithCommand(uint32_t h, uint8_t at, uint8_t a, uint16_t cmd)
 {
-    op_t o = { { cmd }, NULL, 0, { 0 } };
+    op_t o = { { cmd } };
     return run(h, at, a, op_stop, &o, 2);
 }
 
@@ -687,7 +687,7 @@ static uint32_t op_single(sim_dev *d, sim_cable *c, op_t *o)
 
 API uint32_t StartSingleMeasurement(uint32_t h, uint8_t at, uint8_t a)
 {
-    op_t o = { { 0 }, NULL, 0, { 0 } };
+    op_t o = { { 0 } };
     return run(h, at, a, op_single, &o, 0);
 }
 
@@ -739,7 +739,7 @@ static uint32_t op_last(sim_dev *d, sim_cable *c, op_t *o)
 
 static uint32_t last(uint32_t h, uint8_t at, uint8_t a, int consume, int64_t *v)
 {
-    op_t o = { { (uint32_t)consume, (uint32_t)consume }, NULL, 0, { 0 } };
+    op_t o = { { (uint32_t)consume, (uint32_t)consume } };
     uint32_t e = run(h, at, a, op_last, &o, 2);
     if (!e && at != 1) memcpy(v, o.r.v, sizeof o.r.v[0] * 3);
     return e;
@@ -774,7 +774,7 @@ static uint32_t op_buffer(sim_dev *d, sim_cable *c, op_t *o)
 
 static uint32_t buffer(uint32_t h, uint8_t at, uint8_t a, int interlaced, int16_t *buf, uint8_t *count, int64_t *info)
 {
-    op_t o = { { (uint32_t)interlaced }, NULL, 0, { 0 } };
+    op_t o = { { (uint32_t)interlaced } };
     uint32_t e = run(h, at, a, op_buffer, &o, 1);
     *count = at == 1 ? 0 : o.r.n;
     if (at != 1) { memcpy(buf, o.r.buf, sizeof(int16_t) * o.r.n); memcpy(info, o.r.v, sizeof o.r.v[0] * 3); }
@@ -799,7 +799,7 @@ static uint32_t op_size(sim_dev *d, sim_cable *c, op_t *o) { (void)d; o->r.v[0] 
 
 API uint32_t GetExtendedBufferSize(uint32_t h, uint8_t at, uint8_t a, uint32_t *size)
 {
-    op_t o = { { 0 }, NULL, 0, { 0 } };
+    op_t o = { { 0 } };
     uint32_t e = run(h, at, a, op_size, &o, 4);
     *size = at == 1 ? 0 : (uint32_t)o.r.v[0];
     return e;
@@ -809,7 +809,7 @@ static uint32_t op_clear(sim_dev *d, sim_cable *c, op_t *o) { (void)d; (void)o; 
 
 API uint32_t ClearBuffer(uint32_t h, uint8_t at, uint8_t a)
 {
-    op_t o = { { 0 }, NULL, 0, { 0 } };
+    op_t o = { { 0 } };
     return run(h, at, a, op_clear, &o, 0);
 }
 
@@ -826,19 +826,19 @@ static uint32_t op_tot(sim_dev *d, sim_cable *c, op_t *o)
 
 API uint32_t SetTotalizatorStatus(uint32_t h, uint8_t at, uint8_t a, uint8_t on)
 {
-    op_t o = { { 0, on }, NULL, 0, { 0 } };
+    op_t o = { { 0, on } };
     return run(h, at, a, op_tot, &o, 1);
 }
 
 API uint32_t ResetTotalizator(uint32_t h, uint8_t at, uint8_t a)
 {
-    op_t o = { { 1 }, NULL, 0, { 0 } };
+    op_t o = { { 1 } };
     return run(h, at, a, op_tot, &o, 0);
 }
 
 API uint32_t GetTotalizatorValue(uint32_t h, uint8_t at, uint8_t a, int64_t *v)
 {
-    op_t o = { { 2 }, NULL, 0, { 0 } };
+    op_t o = { { 2 } };
     uint32_t e = run(h, at, a, op_tot, &o, 8);
     *v = at == 1 ? 0 : o.r.v[0];
     return e;
