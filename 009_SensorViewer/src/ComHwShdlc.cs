@@ -28,7 +28,9 @@ namespace SensorViewer
             }
             catch (System.Exception e)
             {
-                this._ShdlcConnection.ClosePort();
+                // Null when the constructor itself failed (e.g. the driver could not be loaded).
+                if (this._ShdlcConnection != null)
+                    this._ShdlcConnection.ClosePort();
                 this._ShdlcConnection = null;
                 // The message contains the connection string so the user can see which port
                 // failed.

@@ -170,7 +170,7 @@ namespace SensorViewer
                 StopMeasureThread();
             }
 
-            _Device.Dispose(); // dispose device object for sensor cable
+            _Device?.Dispose(); // dispose device object for sensor cable (null when Load failed before it was built)
 
             // After this, calls that go through _Device throw NullReferenceException instead of
             // reaching a disposed object.

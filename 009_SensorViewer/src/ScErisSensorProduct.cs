@@ -167,7 +167,7 @@ namespace SensorViewer
                 StopMeasureThread();
             }
 
-            mDevice.Dispose();
+            mDevice?.Dispose();   // null when Load failed before the device was built
             mDevice = null;
         }
 

@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using Xunit;
+
+namespace SensorViewer.Tests
+{
+    // Job G3 through AppLayerManager over the SHDLC stand-ins: the cable at address 0 with the sensor
+    // chosen by SHDLC_SIM_SENSOR, the gas-meter board at address 1.
+    public class CableProductTests
+    {
+        // Each product loads and its measurement thread delivers its first measurement in the range
+        // the simulated sensor gives: 10 ml/min liquid, 12 sl/min gas, 25 Pa; the SF06 and SDP
+        // products report raw ticks (user scale factor 1: 500 per ml/min, 60 per Pa).
+        [Theory]
+        [InlineData(AppProductType.LiquidFlowSensor_SF04, "sf04", 0, 8.0, 12.0)]
+        [InlineData(AppProductType.LiquidFlowSensor_SF06, "sf06", 0, 4000.0, 6000.0)]
+        [InlineData(AppProductType.DP_Sensors_SDP3x_SDP8x, "sdp3x", 0, 1200.0, 1800.0)]
+        [InlineData(AppProductType.Gasflow_Sensors_SF06, "sf06", 0, 4000.0, 6000.0)]
+        [InlineData(AppProductType.GasmeterReferenceDesign, "sf06", 1, 9.0, 15.0)]
+        [InlineData(AppProductType.Atlas, "sf05", 0, 9.0, 15.0)]
+        [InlineData(AppProductType.Titan, "sf04", 0, 8.0, 12.0)]
+        [InlineData(AppProductType.Eris, "sf06", 0, 4000.0, 6000.0)]
+        public void G3_ProductLoadsAndMeasures(AppProductType aProduct, string aSensor, int aAddress, double aMin, double aMax)
+        {
+            Environment.SetEnvironmentVariable("SHDLC_SIM_SENSOR", aSensor);
+            var manager = new AppLayerManager();
+            try
+            {
+                manager.LoadSystem(AppComHwType.SensorCable, new ComHwConfigShdlc("COM7, 115200"), aProduct, new ComProtocolConfigShdlc(aAddress));
+                SensorProduct product = manager.SensorProduct;
+                product.SelectMeasurement(0, product.GetPossibleMeasurements()[0]);
+                var values = new List<double>();
+                product._NewMeasureDataEvent += (sender, data) =>
+                {
+                    lock (values)
+                        for (int i = 0; i < data.NoOfEntries; i++)
+                            values.Add(data.GetMeasureSample(i, 0).GetDoubleValue());
+                };
+                product.RunMeasureThread(new MeasureThreadData());
+                Thread.Sleep(1500);
+                product.StopMeasureThread();
+
+                Assert.NotEmpty(values);
+                Assert.All(values, v => Assert.InRange(v, aMin, aMax));
+            }
+            finally
+            {
+                manager.ShutDownSystem();
+            }
+        }
+
+        // A port where no device answers: LoadSystem fails with the driver's reason, nothing counts
+        // as loaded, and the port is closed again.
+        [Fact]
+        public void G3_PortWithoutDeviceIsReported()
+        {
+            Environment.SetEnvironmentVariable("SHDLC_SIM_BUS", "none");
+            var manager = new AppLayerManager();
+            try
+            {
+                var ex = Assert.ThrowsAny<Exception>(() => manager.LoadSystem(AppComHwType.SensorCable,
+                    new ComHwConfigShdlc("COM7, 115200"), AppProductType.LiquidFlowSensor_SF06, new ComProtocolConfigShdlc(0)));
+                Assert.Contains("No response", ex.Message);
+                Assert.False(manager.SystemLoaded);
+            }
+            finally
+            {
+                manager.ShutDownSystem();
+                Environment.SetEnvironmentVariable("SHDLC_SIM_BUS", null);
+            }
+        }
+    }
+}
