@@ -3,14 +3,14 @@
  * Kernel32.dll imports here. LoadLibrary dlopens the unpacked driver globally, so a later
  * DllImport of the driver's name finds it by its soname. The path comes with Windows separators:
  * the backslashes are turned into slashes one by one from the left (the unpack code may have
- * written "x64\ShdlcDriver.dll" as a file name or as a folder and file), the first path that
- * exists is loaded. */
+ * written "x64\ShdlcDriver.dll" as a file name or as a folder and file); of the paths that
+ * exist, the one written last is loaded. */
 #define _GNU_SOURCE
 #include <dlfcn.h>
 #include <stdint.h>
 #include <stdio.h>
 #include <string.h>
-#include <unistd.h>
+#include <sys/stat.h>
 
 static __thread uint32_t last_error;
 
@@ -21,6 +21,8 @@ __attribute__((visibility("default"))) void *LoadLibrary(const char *path)
     char p[4096];
     if (!path || strlen(path) >= sizeof p) { last_error = ERROR_MOD_NOT_FOUND; return NULL; }
     int n = 0;
+    char best[4096] = "";
+    struct timespec best_time = { 0, 0 };
     for (const char *c = path; *c; c++) n += *c == '\\';
     for (int k = n; k >= 0; k--) {
         int turned = 0;
@@ -31,13 +33,18 @@ __attribute__((visibility("default"))) void *LoadLibrary(const char *path)
             p[j++] = ch;
         }
         p[j] = 0;
-        if (access(p, F_OK) != 0) continue;
-        void *h = dlopen(p, RTLD_NOW | RTLD_GLOBAL);
-        if (!h) { fprintf(stderr, "LoadLibrary: %s\n", dlerror()); last_error = ERROR_BAD_EXE_FORMAT; }
-        return h;
+        struct stat st;
+        if (stat(p, &st) != 0 || !S_ISREG(st.st_mode)) continue;
+        if (!best[0] || st.st_mtim.tv_sec > best_time.tv_sec
+            || (st.st_mtim.tv_sec == best_time.tv_sec && st.st_mtim.tv_nsec > best_time.tv_nsec)) {
+            strcpy(best, p);            /* several spellings exist: the one written last is current */
+            best_time = st.st_mtim;
+        }
     }
-    last_error = ERROR_MOD_NOT_FOUND;
-    return NULL;
+    if (!best[0]) { last_error = ERROR_MOD_NOT_FOUND; return NULL; }
+    void *h = dlopen(best, RTLD_NOW | RTLD_GLOBAL);
+    if (!h) { fprintf(stderr, "LoadLibrary: %s\n", dlerror()); last_error = ERROR_BAD_EXE_FORMAT; }
+    return h;
 }
 
 __attribute__((visibility("default"))) uint32_t GetLastError(void)
