@@ -733,12 +733,12 @@ namespace SensorViewer
                     }
                     else
                     {
-                        // DateTime ticks are 100 ns, so multiplying by 10000 treats the counter as
-                        // milliseconds since DateTime.MinValue; a counter of 5000 gives 50,000,000
-                        // ticks, 5 s after year 1. A counter too large for the DateTime range
+                        // DateTime ticks are 100 ns and the counter counts 100 us steps (see
+                        // GasmeterDevice.ReadVolume), so one count is 1000 ticks; a counter of 5000
+                        // gives 0.5 s after year 1. A counter too large for the DateTime range
                         // makes this constructor throw, which ends the thread through the outer
                         // catch.
-                        currentTime = new DateTime((Int64)volumeCounterInt * 10000);
+                        currentTime = new DateTime((Int64)volumeCounterInt * 1000);
                     }
 
                     // build measurement data based on product subtype

@@ -50,6 +50,42 @@ namespace SensorViewer.Tests
             }
         }
 
+        // In Relative mode the gas meter's time stamps come from the board's volume counter (100 us
+        // units): consecutive samples lie whole measure intervals apart.
+        [Fact]
+        public void G3_GasMeterRelativeTimeFollowsTheMeasureInterval()
+        {
+            Environment.SetEnvironmentVariable("SHDLC_SIM_SENSOR", "sf06");
+            var manager = new AppLayerManager();
+            try
+            {
+                manager.LoadSystem(AppComHwType.SensorCable, new ComHwConfigShdlc("COM7, 115200"),
+                    AppProductType.GasmeterReferenceDesign, new ComProtocolConfigShdlc(1));
+                var product = (ShdlcGasMeterRefDesignProduct)manager.SensorProduct;
+                product.QuickMeasureIntervalMs = 200;
+                product.TimeStampFormat = TimeInfoFormat.Relative;
+                product.SelectMeasurement(0, product.GetPossibleMeasurements()[0]);
+                var stamps = new List<DateTime>();
+                product._NewMeasureDataEvent += (sender, data) =>
+                {
+                    lock (stamps)
+                        for (int i = 0; i < data.NoOfEntries; i++)
+                            stamps.Add(data.GetTimeStamp(i));
+                };
+                product.RunMeasureThread(new MeasureThreadData());
+                Thread.Sleep(1200);
+                product.StopMeasureThread();
+
+                Assert.True(stamps.Count >= 3);
+                for (int i = 1; i < stamps.Count; i++)
+                    Assert.InRange((stamps[i] - stamps[i - 1]).TotalSeconds, 0.199, 0.601);
+            }
+            finally
+            {
+                manager.ShutDownSystem();
+            }
+        }
+
         // A port where no device answers: LoadSystem fails with the driver's reason, nothing counts
         // as loaded, and the port is closed again.
         [Fact]
