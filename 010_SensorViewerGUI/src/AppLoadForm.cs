@@ -140,7 +140,7 @@ namespace SensorViewerGUI
                         }
                         break;
                     }
-                    case SensorViewer.AppComHwType.Shdlc:
+                    case SensorViewer.AppComHwType.SensorCable:
                     {
                         // SelectedIndexChanged creates this control whenever SHDLC is chosen, so
                         // the cast relies on that handler having run.
@@ -266,7 +266,7 @@ namespace SensorViewerGUI
                 if (_ComHwConfigControl.GetType() == typeof(ShdlcConnectionControl))
                 {
                     // use 9600 baud only for SDP610 now. Other SHDLC sensors will work, too, but with slower communication.
-                    if ((SensorViewer.AppProductType)_ComboBoxSensorProducts.SelectedItem == SensorViewer.AppProductType.SDP1_ABC6)
+                    if ((SensorViewer.AppProductType)_ComboBoxSensorProducts.SelectedItem == SensorViewer.AppProductType.Sdp600Series)
                         ((ShdlcConnectionControl)_ComHwConfigControl).PreferedBaudrate = 9600;
                 }
             }
@@ -337,13 +337,13 @@ namespace SensorViewerGUI
                         }
                         break;
                     }
-                    case SensorViewer.AppComHwType.Shdlc:
+                    case SensorViewer.AppComHwType.SensorCable:
                     {
                         if (_ComHwConfigControl == null)
                         {
                             // Created once and kept while SHDLC stays selected; it receives the
                             // product selected at this moment.
-                            _ComHwConfigControl = new ShdlcConnectionControl(SensorViewer.AppComHwType.Shdlc, (SensorViewer.AppProductType)_ComboBoxSensorProducts.SelectedItem);
+                            _ComHwConfigControl = new ShdlcConnectionControl(SensorViewer.AppComHwType.SensorCable, (SensorViewer.AppProductType)_ComboBoxSensorProducts.SelectedItem);
 
                             // default setting: use 115200 to ensure Riolink supports it
                             ((ShdlcConnectionControl)_ComHwConfigControl).PreferedBaudrate = 115200;

@@ -100,7 +100,7 @@ namespace SensorViewerGUI
             {
                 // error starts as SUCCESS, so when there is no current measurement type nothing is
                 // sent and the status still shows "OK".
-                AppLayerError.Type error = AppLayerError.Type.SUCCESS; ;
+                AppLayerError.Type error = AppLayerError.Type.NoError; ;
 
                 if ((SensorViewerControl.AppLayerManager == null) ||
                     (!SensorViewerControl.AppLayerManager.SystemLoaded))
@@ -116,7 +116,7 @@ namespace SensorViewerGUI
                 // A failing SetResolution gives a non-SUCCESS code, which AppLayerError.Translate
                 // turns into the text after "Error: ". The true argument marks the status as an
                 // error.
-                if (error == AppLayerError.Type.SUCCESS)
+                if (error == AppLayerError.Type.NoError)
                     WriteToolStripStatusLable("OK", false);
                 else 
                     WriteToolStripStatusLable("Error: " + AppLayerError.Translate(error), true);
@@ -131,7 +131,7 @@ namespace SensorViewerGUI
         {
             try
             {
-                AppLayerError.Type error = AppLayerError.Type.SUCCESS; ;
+                AppLayerError.Type error = AppLayerError.Type.NoError; ;
 
                 if ((SensorViewerControl.AppLayerManager == null) ||
                     (!SensorViewerControl.AppLayerManager.SystemLoaded))
@@ -159,14 +159,63 @@ namespace SensorViewerGUI
                     // the current resolution back to the sensor through SelectResolution. For
                     // example, with items 12, 14 and 16 and a read value of 14, index 1 is
                     // selected and SetResolution runs with 14.
-                    if (error == SensorViewer.AppLayerError.Type.SUCCESS)
+                    if (error == SensorViewer.AppLayerError.Type.NoError)
                         _CBoxResolution.SelectedItem = resolution;
                 }
 
-                if (error == AppLayerError.Type.SUCCESS)
+                if (error == AppLayerError.Type.NoError)
                     WriteToolStripStatusLable("OK", false);
                 else 
                     WriteToolStripStatusLable("Error: " + AppLayerError.Translate(error), true);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+        }
+
+
+        private void UpdateProductSerial()
+        {
+            try
+            {
+                AppLayerError.Type err;
+                ulong serial;
+                err = SensorViewerControl.AppLayerManager.SensorProduct.GetProductSerial(out serial);
+                if (err == AppLayerError.Type.NoError)
+                {
+                    _LblSerialVal.Text = serial.ToString().PadLeft(10, '0');
+                    WriteToolStripStatusLable("OK", false);
+                }
+                else
+                {
+                    _LblSerialVal.Text = "-";
+                    WriteToolStripStatusLable("Error: " + AppLayerError.Translate(err), true);
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+        }
+
+        private void UpdateProductArticleCode()
+        {
+            try
+            {
+                AppLayerError.Type err;
+                string articleCode;
+                err = SensorViewerControl.AppLayerManager.SensorProduct.GetProductArticleCode(out articleCode);
+                if (err == AppLayerError.Type.NoError)
+                {
+                    _LblArticleCodeVal.Text = articleCode;
+                    WriteToolStripStatusLable("OK", false);
+                }
+                else
+                {
+                    _LblArticleCodeVal.Text = "-";
+                    WriteToolStripStatusLable("Error: " + AppLayerError.Translate(err), true);
+                }
             }
             catch (Exception ex)
             {

@@ -288,7 +288,7 @@ namespace SensorViewerGUI
             try
             {
                 // Force the Manual Gas Recognition by changing the product object property ManualGasRecognitionRequest.
-                this._GasmeterProduct.ManualGasRecognitionRequest = ShdlcGasMeterRefDesignProduct.ManualGasRecognitionState.Start;
+                this._GasmeterProduct.ManualGasRecognitionRequest = ShdlcGasMeterRefDesignProduct.ManualGasRecognitionState.GasRecognitionRequested;
             }
             catch (Exception ex)
             {
@@ -333,15 +333,15 @@ namespace SensorViewerGUI
                 switch (this._GasmeterProduct.ManualGasRecognitionRequest)
                 {
                     // Idle means no request is pending, so a new one may be made.
-                    case ShdlcGasMeterRefDesignProduct.ManualGasRecognitionState.Idle:
+                    case ShdlcGasMeterRefDesignProduct.ManualGasRecognitionState.GasRecognitionIdle:
                         this._BtnForceManualGasRecognition.Enabled = true;
                         this._BtnForceManualGasRecognition.Text = "Force Manual Gas Recognition";
                         break;
 
                     // Start, which the click handler writes, and Running both count as in
                     // progress. Either state blocks a second request from the button.
-                    case ShdlcGasMeterRefDesignProduct.ManualGasRecognitionState.Start:
-                    case ShdlcGasMeterRefDesignProduct.ManualGasRecognitionState.Running:
+                    case ShdlcGasMeterRefDesignProduct.ManualGasRecognitionState.GasRecognitionRequested:
+                    case ShdlcGasMeterRefDesignProduct.ManualGasRecognitionState.GasRecognitionStarted:
                         this._BtnForceManualGasRecognition.Enabled = false;
                         this._BtnForceManualGasRecognition.Text = "Gas Recognition running...";
                         break;
@@ -406,10 +406,10 @@ namespace SensorViewerGUI
             MeasureInfo infoFlowUser;
             MeasureInfo infoVolumeDevice;
             MeasureInfo infoVolumeUser;
-            this._GasmeterProduct.GetMeasureInfo((int)GasMeterRefDesignTypes.MeasureValues.MassFlowDevice, out infoFlowDevice);
-            this._GasmeterProduct.GetMeasureInfo((int)GasMeterRefDesignTypes.MeasureValues.MassFlowUser, out infoFlowUser);
-            this._GasmeterProduct.GetMeasureInfo((int)GasMeterRefDesignTypes.MeasureValues.AccMassFlowDevice, out infoVolumeDevice);
-            this._GasmeterProduct.GetMeasureInfo((int)GasMeterRefDesignTypes.MeasureValues.AccMassFlowUser, out infoVolumeUser);
+            this._GasmeterProduct.GetMeasureInfo((int)ShdlcGasMeterRefDesignProdMeasureID.FlowDevice, out infoFlowDevice);
+            this._GasmeterProduct.GetMeasureInfo((int)ShdlcGasMeterRefDesignProdMeasureID.FlowUser, out infoFlowUser);
+            this._GasmeterProduct.GetMeasureInfo((int)ShdlcGasMeterRefDesignProdMeasureID.VolumeDevice, out infoVolumeDevice);
+            this._GasmeterProduct.GetMeasureInfo((int)ShdlcGasMeterRefDesignProdMeasureID.VolumeUser, out infoVolumeUser);
 
             // Add data to Key-Value-Pair.
             header.Add(new System.Collections.Generic.KeyValuePair<string, string>("Viewer Version", ver.Major.ToString() + "." + ver.Minor.ToString().PadLeft(2, '0')));
@@ -472,14 +472,14 @@ namespace SensorViewerGUI
             else throw new Exception("MeasureControlGasmeterRefDesign.UpdateControlsFromProduct: GUI not ready to operate with given standard temperature.");
 
             // Timebase
-            if (tempHelper.TimeBase.Val == TimeBase.TimeBaseEnum.TimeBaseMinute) this._CbxUnitTimebase.SelectedItem = GasmeterUnitTimebase.min;
-            else if (tempHelper.TimeBase.Val == TimeBase.TimeBaseEnum.TimeBaseHour) this._CbxUnitTimebase.SelectedItem = GasmeterUnitTimebase.h;
+            if (tempHelper.TimeBase.Val == TimeBase.TimeBaseEnum.perMinute) this._CbxUnitTimebase.SelectedItem = GasmeterUnitTimebase.min;
+            else if (tempHelper.TimeBase.Val == TimeBase.TimeBaseEnum.perHour) this._CbxUnitTimebase.SelectedItem = GasmeterUnitTimebase.h;
             else throw new Exception("MeasureControlGasmeterRefDesign.UpdateControlsFromProduct: GUI not ready to operate with given timebase.");
 
             // Prefix+Unit
-            if (tempHelper.Prefix.Val == Prefix.PrefixEnum.PrefixNormal && tempHelper.Unit.Val == Unit.UnitEnum.Nliters) this._CbxUnitPrefixAndUnit.SelectedItem = GasmeterUnitPrefixAndUnit.ln;
-            else if (tempHelper.Prefix.Val == Prefix.PrefixEnum.PrefixNormal && tempHelper.Unit.Val == Unit.UnitEnum.StandardLiter) this._CbxUnitPrefixAndUnit.SelectedItem = GasmeterUnitPrefixAndUnit.ls;
-            else if (tempHelper.Prefix.Val == Prefix.PrefixEnum.PrefixNormalForLonger && tempHelper.Unit.Val == Unit.UnitEnum.StandardLiter) this._CbxUnitPrefixAndUnit.SelectedItem = GasmeterUnitPrefixAndUnit.m3;
+            if (tempHelper.Prefix.Val == Prefix.PrefixEnum.one && tempHelper.Unit.Val == Unit.UnitEnum.normLiter) this._CbxUnitPrefixAndUnit.SelectedItem = GasmeterUnitPrefixAndUnit.ln;
+            else if (tempHelper.Prefix.Val == Prefix.PrefixEnum.one && tempHelper.Unit.Val == Unit.UnitEnum.StandardLiterUserDefined) this._CbxUnitPrefixAndUnit.SelectedItem = GasmeterUnitPrefixAndUnit.ls;
+            else if (tempHelper.Prefix.Val == Prefix.PrefixEnum.kilo && tempHelper.Unit.Val == Unit.UnitEnum.StandardLiterUserDefined) this._CbxUnitPrefixAndUnit.SelectedItem = GasmeterUnitPrefixAndUnit.m3;
             else throw new Exception("MeasureControlGasmeterRefDesign.UpdateControlsFromProduct: GUI not ready to operate with given prefix/unit.");
 
             // Modes from MeasureInterval, AccurateMeasureInterval and GasRecognitionCycle.
@@ -531,19 +531,19 @@ namespace SensorViewerGUI
             switch ((GasmeterUnitPrefixAndUnit)this._CbxUnitPrefixAndUnit.SelectedItem)
             {
                 case GasmeterUnitPrefixAndUnit.ln:
-                    tempInfoPrefix = new Prefix(Prefix.PrefixEnum.PrefixNormal);
-                    tempInfoUnit = new Unit(Unit.UnitEnum.Nliters);
+                    tempInfoPrefix = new Prefix(Prefix.PrefixEnum.one);
+                    tempInfoUnit = new Unit(Unit.UnitEnum.normLiter);
                     break;
                 case GasmeterUnitPrefixAndUnit.ls:
-                    tempInfoPrefix = new Prefix(Prefix.PrefixEnum.PrefixNormal);
-                    tempInfoUnit = new Unit(Unit.UnitEnum.StandardLiter);
+                    tempInfoPrefix = new Prefix(Prefix.PrefixEnum.one);
+                    tempInfoUnit = new Unit(Unit.UnitEnum.StandardLiterUserDefined);
                     break;
                 case GasmeterUnitPrefixAndUnit.m3:
-                    tempInfoPrefix = new Prefix(Prefix.PrefixEnum.PrefixNormalForLonger);
+                    tempInfoPrefix = new Prefix(Prefix.PrefixEnum.kilo);
                     // m3 reuses the StandardLiter unit with PrefixNormalForLonger, so the prefix
                     // alone tells it apart from ls. UpdateControlsFromProduct uses that same
                     // distinction when reading back.
-                    tempInfoUnit = new Unit(Unit.UnitEnum.StandardLiter);
+                    tempInfoUnit = new Unit(Unit.UnitEnum.StandardLiterUserDefined);
                     break;
 
                 // This default is reached only by a value outside the enum, because the box lists
@@ -559,10 +559,10 @@ namespace SensorViewerGUI
             switch ((GasmeterUnitTimebase)this._CbxUnitTimebase.SelectedItem)
             {
                 case GasmeterUnitTimebase.min:
-                    tempInfoTimebase = new TimeBase(TimeBase.TimeBaseEnum.TimeBaseMinute);
+                    tempInfoTimebase = new TimeBase(TimeBase.TimeBaseEnum.perMinute);
                     break;
                 case GasmeterUnitTimebase.h:
-                    tempInfoTimebase = new TimeBase(TimeBase.TimeBaseEnum.TimeBaseHour);
+                    tempInfoTimebase = new TimeBase(TimeBase.TimeBaseEnum.perHour);
                     break;
 
                 default:
@@ -608,7 +608,7 @@ namespace SensorViewerGUI
             this._GasmeterProduct.UserUnitCodeFlow = new UnitCode(tempInfoPrefix, tempInfoUnit, tempInfoTimebase);
             // The same prefix and unit objects are passed to both unit codes; only the timebase
             // differs, with volume always on the standard timebase.
-            this._GasmeterProduct.UserUnitCodeVolume = new UnitCode(tempInfoPrefix, tempInfoUnit, new TimeBase(TimeBase.TimeBaseEnum.TimeBaseStandard));
+            this._GasmeterProduct.UserUnitCodeVolume = new UnitCode(tempInfoPrefix, tempInfoUnit, new TimeBase(TimeBase.TimeBaseEnum.none));
 
             // MeasurementMode: one of the combinations is allowed.
             switch ((GasmeterMeasureMode)this._ComboboxMeasurementMode.SelectedItem)
@@ -616,16 +616,16 @@ namespace SensorViewerGUI
                 // Test Mode writes 1000 ms quick, 2000 ms accurate and 120 s gas recognition
                 // intervals. Each is cast to uint for the product properties.
                 case GasmeterMeasureMode.Test_Mode:
-                    this._GasmeterProduct.QuickMeasureIntervalMs = (uint)1000;
-                    this._GasmeterProduct.AccurateMeasureIntervalMs = (uint)2000;
-                    this._GasmeterProduct.GasRecognitionIntervalS = (uint)120;
+                    this._GasmeterProduct.QuickMeasureIntervalMs = 1000;
+                    this._GasmeterProduct.AccurateMeasureIntervalMs = 2000;
+                    this._GasmeterProduct.GasRecognitionIntervalS = 120;
                     break;
                 // Gasmeter Mode writes 2000 ms quick, 30000 ms accurate and 86400 s, that is one
                 // day, for gas recognition.
                 case GasmeterMeasureMode.Gasmeter_Mode:
-                    this._GasmeterProduct.QuickMeasureIntervalMs = (uint)2000;
-                    this._GasmeterProduct.AccurateMeasureIntervalMs = (uint)30000;
-                    this._GasmeterProduct.GasRecognitionIntervalS = (uint)86400;
+                    this._GasmeterProduct.QuickMeasureIntervalMs = 2000;
+                    this._GasmeterProduct.AccurateMeasureIntervalMs = 30000;
+                    this._GasmeterProduct.GasRecognitionIntervalS = 86400;
                     break;
 
                 // This default is reached only by a value outside the enum, and it throws before

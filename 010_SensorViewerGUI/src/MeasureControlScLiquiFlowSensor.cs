@@ -383,7 +383,7 @@ namespace SensorViewerGUI
             {
                 // Stays Ok when no measurement type is current, so that case reports OK without
                 // writing anything.
-                AppLayerError.Type error = AppLayerError.Type.Ok;
+                AppLayerError.Type error = AppLayerError.Type.NoError;
 
                 if (SensorViewerControl.AppLayerManager == null)
                     return;
@@ -406,7 +406,7 @@ namespace SensorViewerGUI
 
                 // Reports the outcome in the status strip instead of a dialog. The device labels
                 // are not refreshed here.
-                if (error == AppLayerError.Type.Ok)
+                if (error == AppLayerError.Type.NoError)
                     WriteToolStripStatusLable("OK", false);
                 else
                     WriteToolStripStatusLable("Error: " + AppLayerError.Translate(error), true);
@@ -504,12 +504,12 @@ namespace SensorViewerGUI
                 // The cast assumes channel 0 holds an ScLiquiFlowProdMeasType. A null or other
                 // type throws and is caught below.
                 ScLiquiFlowProdMeasureID measId = ((ScLiquiFlowProdMeasType)SensorViewerControl.AppLayerManager.SensorProduct.GetCurrentMeasurementType(0)).ID;
-                // Plain and raw flow map to false, linearized and linearized raw map to true. Any
-                // other ID throws, so the dialog is never opened for an unexpected measurement.
+                // Raw flow maps to false, linearized flow to true. Any other ID throws, so the
+                // dialog is never opened for an unexpected measurement.
                 bool IsLinearized = measId switch
                 {
-                    ScLiquiFlowProdMeasureID.SingleChannelFlow or ScLiquiFlowProdMeasureID.SingleChannelFlowRaw => false,
-                    ScLiquiFlowProdMeasureID.SingleChannelLinearizedFlow or ScLiquiFlowProdMeasureID.SingleChannelLinearizedFlowRaw => true,
+                    ScLiquiFlowProdMeasureID.FlowMeasTickRaw => false,
+                    ScLiquiFlowProdMeasureID.FlowMeasLin => true,
                     _ => throw new Exception($"{nameof(ScLiquiFlowSensorProduct)}.{nameof(_BtnEditDefaultResolution_Click)}: unknown measurement type enum value."),
                 };
 
@@ -712,7 +712,7 @@ namespace SensorViewerGUI
 
 
                 // get resolution settings for current measurement from sensor
-                AppLayerError.Type error = AppLayerError.Type.Ok;
+                AppLayerError.Type error = AppLayerError.Type.NoError;
 
                 // get actual measurement selection
                 ProdMeasType PMT = SensorViewerControl.AppLayerManager.SensorProduct.GetCurrentMeasurementType(0);
@@ -740,7 +740,7 @@ namespace SensorViewerGUI
 
                     // Matching is done by Equals on boxed ints, so a device value of 12 selects
                     // item 12. On a read error the list is filled but nothing is selected.
-                    if (error == AppLayerError.Type.Ok) _CBoxResolution.SelectedItem = resolution;
+                    if (error == AppLayerError.Type.NoError) _CBoxResolution.SelectedItem = resolution;
                 }
 
 

@@ -46,7 +46,7 @@ namespace SensorViewerGUI
         {
             switch (aMeasId)
             {
-                case MonsunProdMeasureID.Temperature:
+                case MonsunProdMeasureID.TempMeasCelsius:
                     _GbxTitle.Text = "Alert Limits: Temperature [°C]";
 
                     // For every unit, Minimum is set before Maximum, and each setter clamps the
@@ -62,7 +62,7 @@ namespace SensorViewerGUI
 
                     _GbxTitle.Enabled = true;
                     break;
-                case MonsunProdMeasureID.TemperatureF:
+                case MonsunProdMeasureID.TempMeasFahrenheit:
                     _GbxTitle.Text = "Alert Limits: Temperature [°F]";
 
                     SetMinimum(-13.0M);
@@ -72,7 +72,7 @@ namespace SensorViewerGUI
 
                     _GbxTitle.Enabled = true;
                     break;
-                case MonsunProdMeasureID.TemperatureTicks:
+                case MonsunProdMeasureID.TempMeasTickST:
                     _GbxTitle.Text = "Alert Limits: Temperature [Ticks]";
 
                     // Tick units use whole steps across 0..65535.
@@ -83,7 +83,7 @@ namespace SensorViewerGUI
 
                     _GbxTitle.Enabled = true;
                     break;
-                case MonsunProdMeasureID.Humidity:
+                case MonsunProdMeasureID.HumiMeasPercentRH:
                     _GbxTitle.Text = "Alert Limits: Humidity [%RH]";
 
                     SetMinimum(0M);
@@ -94,7 +94,7 @@ namespace SensorViewerGUI
 
                     _GbxTitle.Enabled = true;
                     break;
-                case MonsunProdMeasureID.HumidityTicks:
+                case MonsunProdMeasureID.HumiMeasTicksRH:
                     _GbxTitle.Text = "Alert Limits: Humidity [Ticks]";
 
                     SetMinimum(0M);

@@ -119,7 +119,7 @@ namespace SensorViewerGUI
                 // Failures from the device come back as an error code rather than as an exception,
                 // so both outcomes must be handled here.
                 Error = MonProd.GetProductSerial(out Serial);
-                if (Error == AppLayerError.Type.Success)
+                if (Error == AppLayerError.Type.NoError)
                 {
                     // X8 pads to at least eight upper-case hex digits. For example, a serial of
                     // 6699 (0x1A2B) shows as 0x00001A2B, while a value above 0xFFFFFFFF shows all
@@ -281,8 +281,8 @@ namespace SensorViewerGUI
                 AppLayerError.Type Error;
                 UInt16 StatusReg;
                 Error = ((MonsunProduct)SensorViewerControl.AppLayerManager.SensorProduct).
-                    ReadRegister(MonsunSensor.MonsunRegID.AlertStatus, out StatusReg);
-                if (Error == AppLayerError.Type.Success)
+                    ReadRegister(MonsunSensor.MonsunRegID.SysStatReg, out StatusReg);
+                if (Error == AppLayerError.Type.NoError)
                 {
                     // Bit 11 (mask 0x0800) drives the humidity label and bit 10 (mask 0x0400)
                     // drives the temperature label, tested independently. For example, 0x0C00
@@ -335,25 +335,25 @@ namespace SensorViewerGUI
             float HumiLowSet;
 
             ((MonsunProduct)SensorViewerControl.AppLayerManager.SensorProduct).
-                ReadAlertLimits(MonsunSensor.MonsunAlertLimitID.LowSet, out TempLowSet, out HumiLowSet);
+                ReadAlertLimits(MonsunSensor.MonsunAlertLimitID.LowSetLimit, out TempLowSet, out HumiLowSet);
 
             // read low alert clear
             float TempLowClear;
             float HumiLowClear;
             ((MonsunProduct)SensorViewerControl.AppLayerManager.SensorProduct).
-                ReadAlertLimits(MonsunSensor.MonsunAlertLimitID.LowClear, out TempLowClear, out HumiLowClear);
+                ReadAlertLimits(MonsunSensor.MonsunAlertLimitID.LowClearLimit, out TempLowClear, out HumiLowClear);
 
             // read high alert set
             float TempHighSet;
             float HumiHighSet;
             ((MonsunProduct)SensorViewerControl.AppLayerManager.SensorProduct).
-                ReadAlertLimits(MonsunSensor.MonsunAlertLimitID.HighSet, out TempHighSet, out HumiHighSet);
+                ReadAlertLimits(MonsunSensor.MonsunAlertLimitID.HighSetLimit, out TempHighSet, out HumiHighSet);
 
             // read high alert clear
             float TempHighClear;
             float HumiHighClear;
             ((MonsunProduct)SensorViewerControl.AppLayerManager.SensorProduct).
-                ReadAlertLimits(MonsunSensor.MonsunAlertLimitID.HighClear, out TempHighClear, out HumiHighClear);
+                ReadAlertLimits(MonsunSensor.MonsunAlertLimitID.HighClearLimit, out TempHighClear, out HumiHighClear);
 
             // store read values for first both available measurements (indices 0,1)   
             // loop for measurement type and available measurement types
@@ -369,17 +369,17 @@ namespace SensorViewerGUI
                 MAConfig.AlertLimits[i].Init(MeasID);
                 switch (MeasID)
                 {
-                    case MonsunProdMeasureID.RHS:
-                    case MonsunProdMeasureID.RH:
+                    case MonsunProdMeasureID.HumiMeasTicksRH:
+                    case MonsunProdMeasureID.HumiMeasPercentRH:
                         MAConfig.AlertLimits[i].LimitLowSet = HumiLowSet;
                         MAConfig.AlertLimits[i].LimitLowClear = HumiLowClear;
                         MAConfig.AlertLimits[i].LimitHighSet = HumiHighSet;
                         MAConfig.AlertLimits[i].LimitHighClear = HumiHighClear;
                         break;
 
-                    case MonsunProdMeasureID.TempS:
-                    case MonsunProdMeasureID.TempC:
-                    case MonsunProdMeasureID.TempF:
+                    case MonsunProdMeasureID.TempMeasTickST:
+                    case MonsunProdMeasureID.TempMeasCelsius:
+                    case MonsunProdMeasureID.TempMeasFahrenheit:
                         MAConfig.AlertLimits[i].LimitLowSet = TempLowSet;
                         MAConfig.AlertLimits[i].LimitLowClear = TempLowClear;
                         MAConfig.AlertLimits[i].LimitHighSet = TempHighSet;
@@ -409,17 +409,17 @@ namespace SensorViewerGUI
                         MeasID = ((MonsunProdMeasType)MeasInfo.ProdMeasType).ID;
                         switch (MeasID)
                         {
-                            case MonsunProdMeasureID.RHS:
-                            case MonsunProdMeasureID.RH:
+                            case MonsunProdMeasureID.HumiMeasTicksRH:
+                            case MonsunProdMeasureID.HumiMeasPercentRH:
                                 HumiLowSet = MAConfig.AlertLimits[i].LimitLowSet;
                                 HumiLowClear = MAConfig.AlertLimits[i].LimitLowClear;
                                 HumiHighSet = MAConfig.AlertLimits[i].LimitHighSet;
                                 HumiHighClear = MAConfig.AlertLimits[i].LimitHighClear;
                                 break;
 
-                            case MonsunProdMeasureID.TempS:
-                            case MonsunProdMeasureID.TempC:
-                            case MonsunProdMeasureID.TempF:
+                            case MonsunProdMeasureID.TempMeasTickST:
+                            case MonsunProdMeasureID.TempMeasCelsius:
+                            case MonsunProdMeasureID.TempMeasFahrenheit:
                                 TempLowSet = MAConfig.AlertLimits[i].LimitLowSet;
                                 TempLowClear = MAConfig.AlertLimits[i].LimitLowClear;
                                 TempHighSet = MAConfig.AlertLimits[i].LimitHighSet;
@@ -434,19 +434,19 @@ namespace SensorViewerGUI
                     }
                     // write low alert set
                     ((MonsunProduct)SensorViewerControl.AppLayerManager.SensorProduct).
-                        WriteAlertLimits(MonsunSensor.MonsunAlertLimitID.LowSet, TempLowSet, HumiLowSet);
+                        WriteAlertLimits(MonsunSensor.MonsunAlertLimitID.LowSetLimit, TempLowSet, HumiLowSet);
 
                     // write low alert clear
                     ((MonsunProduct)SensorViewerControl.AppLayerManager.SensorProduct).
-                        WriteAlertLimits(MonsunSensor.MonsunAlertLimitID.LowClear, TempLowClear, HumiLowClear);
+                        WriteAlertLimits(MonsunSensor.MonsunAlertLimitID.LowClearLimit, TempLowClear, HumiLowClear);
 
                     // write high alert set
                     ((MonsunProduct)SensorViewerControl.AppLayerManager.SensorProduct).
-                        WriteAlertLimits(MonsunSensor.MonsunAlertLimitID.HighSet, TempHighSet, HumiHighSet);
+                        WriteAlertLimits(MonsunSensor.MonsunAlertLimitID.HighSetLimit, TempHighSet, HumiHighSet);
 
                     // write high alert clear
                     ((MonsunProduct)SensorViewerControl.AppLayerManager.SensorProduct).
-                        WriteAlertLimits(MonsunSensor.MonsunAlertLimitID.HighClear, TempHighClear, HumiHighClear);
+                        WriteAlertLimits(MonsunSensor.MonsunAlertLimitID.HighClearLimit, TempHighClear, HumiHighClear);
 
                     break;
             }

@@ -102,7 +102,7 @@ namespace SensorViewerGUI
         {
             switch (aMeasId)
             {
-                case Sts3xProdMeasureID.TEMPERATURE:
+                case Sts3xProdMeasureID.TempMeasCelsius:
                     _GbxTitle.Text = "Alert Limits: Temperature [°C]";
 
                     SetMinimum(-45.0M);
@@ -114,7 +114,7 @@ namespace SensorViewerGUI
 
                     _GbxTitle.Enabled = true;
                     break;
-                case Sts3xProdMeasureID.TEMPERATURE_F:
+                case Sts3xProdMeasureID.TempMeasFahrenheit:
                     _GbxTitle.Text = "Alert Limits: Temperature [°F]";
 
                     SetMinimum(-13.0M);
@@ -124,7 +124,7 @@ namespace SensorViewerGUI
 
                     _GbxTitle.Enabled = true;
                     break;
-                case Sts3xProdMeasureID.TEMPERATURE_TICKS:
+                case Sts3xProdMeasureID.TempMeasTickST:
                     _GbxTitle.Text = "Alert Limits: Temperature [Ticks]";
                     
                     SetMinimum(0);

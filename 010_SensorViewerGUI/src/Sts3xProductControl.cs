@@ -6,7 +6,7 @@
  * handle is destroyed and colors the alert label. The alert button reads all four thresholds, lets
  * the Sts3xAlertLimit panel inside Sts3xAlertConfig edit them in the current measurement unit, and
  * writes them back on OK. Every sensor call goes through the shared
- * SensorViewerControl.AppLayerManager and casts its product to CynedorSTS3xProduct.
+ * SensorViewerControl.AppLayerManager and casts its product to MonsunSTS3xProduct.
  */
 using System;
 using System.ComponentModel;
@@ -109,9 +109,9 @@ namespace SensorViewerGUI
                 UInt64 uiSerialNumber;
                 // The cast throws InvalidCastException if the loaded product is another type, and
                 // the catch below shows that in a message box.
-                status = ((CynedorSTS3xProduct)SensorViewerControl.AppLayerManager.SensorProduct).GetProductSerial(out uiSerialNumber);
+                status = ((MonsunSTS3xProduct)SensorViewerControl.AppLayerManager.SensorProduct).GetProductSerial(out uiSerialNumber);
 
-                if (status == AppLayerError.Type.OK)
+                if (status == AppLayerError.Type.NoError)
                 {
                     // X8 pads to at least eight uppercase hex digits: 0x1A2B shows as 0x00001A2B,
                     // while a wider 64-bit serial shows all of its digits.
@@ -213,11 +213,11 @@ namespace SensorViewerGUI
         {
             if (_CbxHeater.Checked)
             {
-                ((CynedorSTS3xProduct)SensorViewerControl.AppLayerManager.SensorProduct).EnableHeater();
+                ((MonsunSTS3xProduct)SensorViewerControl.AppLayerManager.SensorProduct).EnableHeater();
             }
             else
             {
-                ((CynedorSTS3xProduct)SensorViewerControl.AppLayerManager.SensorProduct).DisableHeater();
+                ((MonsunSTS3xProduct)SensorViewerControl.AppLayerManager.SensorProduct).DisableHeater();
             }
         }
 
@@ -230,8 +230,8 @@ namespace SensorViewerGUI
             try
             {
                 AppLayerError.Type error;
-                error = ((CynedorSTS3xProduct)SensorViewerControl.AppLayerManager.SensorProduct).ReadRegister(CynedorSensor.CynedorRegID.STATUS, out ushort status);
-                if(error == AppLayerError.Type.OK)
+                error = ((MonsunSTS3xProduct)SensorViewerControl.AppLayerManager.SensorProduct).ReadRegister(MonsunSensor.MonsunRegID.SysStatReg, out ushort status);
+                if(error == AppLayerError.Type.NoError)
                 {
                     // Only bit 0x0400 is tested: 0x8410 & 0x0400 = 0x0400 turns the label red,
                     // while 0x8010 gives 0 and light gray.
@@ -264,10 +264,10 @@ namespace SensorViewerGUI
         {
             Sts3xAlertConfig dlg = new Sts3xAlertConfig();
 
-            ((CynedorSTS3xProduct)SensorViewerControl.AppLayerManager.SensorProduct).ReadAlertLimits(CynedorSensor.CynedorAlertLimitID.LIMIT_LOW_SET, out float limitLowSet);
-            ((CynedorSTS3xProduct)SensorViewerControl.AppLayerManager.SensorProduct).ReadAlertLimits(CynedorSensor.CynedorAlertLimitID.LIMIT_LOW_CLEAR, out float limitLowClear);
-            ((CynedorSTS3xProduct)SensorViewerControl.AppLayerManager.SensorProduct).ReadAlertLimits(CynedorSensor.CynedorAlertLimitID.LIMIT_HIGH_SET, out float limitHighSet);
-            ((CynedorSTS3xProduct)SensorViewerControl.AppLayerManager.SensorProduct).ReadAlertLimits(CynedorSensor.CynedorAlertLimitID.LIMIT_HIGH_CLEAR, out float limitHighClear);
+            ((MonsunSTS3xProduct)SensorViewerControl.AppLayerManager.SensorProduct).ReadAlertLimits(MonsunSensor.MonsunAlertLimitID.LowSetLimit, out float limitLowSet);
+            ((MonsunSTS3xProduct)SensorViewerControl.AppLayerManager.SensorProduct).ReadAlertLimits(MonsunSensor.MonsunAlertLimitID.LowClearLimit, out float limitLowClear);
+            ((MonsunSTS3xProduct)SensorViewerControl.AppLayerManager.SensorProduct).ReadAlertLimits(MonsunSensor.MonsunAlertLimitID.HighSetLimit, out float limitHighSet);
+            ((MonsunSTS3xProduct)SensorViewerControl.AppLayerManager.SensorProduct).ReadAlertLimits(MonsunSensor.MonsunAlertLimitID.HighClearLimit, out float limitHighClear);
 
             // The type of measurement 0 decides the unit, so the limits read from the sensor go
             // into spinners set up for whatever unit that measurement currently uses.
@@ -281,16 +281,16 @@ namespace SensorViewerGUI
             
             switch (measId)
             {
-                case Sts3xProdMeasureID.TEMPERATURE:
-                case Sts3xProdMeasureID.TEMPERATURE_F:
-                case Sts3xProdMeasureID.TEMPERATURE_TICKS:
+                case Sts3xProdMeasureID.TempMeasCelsius:
+                case Sts3xProdMeasureID.TempMeasFahrenheit:
+                case Sts3xProdMeasureID.TempMeasTickST:
                     dlg.AlertLimits.LimitLowSet = limitLowSet;
                     dlg.AlertLimits.LimitLowClear = limitLowClear;
                     dlg.AlertLimits.LimitHighSet = limitHighSet;
                     dlg.AlertLimits.LimitHighClear = limitHighClear;
                     break;
                 default:
-                    throw new Exception("CynedorSTS3xProduct.ReadAlertLimits: unknown Sts3xProdMeasureID enum.");
+                    throw new Exception("MonsunSTS3xProduct.ReadAlertLimits: unknown Sts3xProdMeasureID enum.");
             }
 
             // ShowDialog runs a modal message loop, so the status timer keeps polling while the
@@ -309,22 +309,22 @@ namespace SensorViewerGUI
             // clear.
             switch (measId)
             {
-                case Sts3xProdMeasureID.TEMPERATURE:
-                case Sts3xProdMeasureID.TEMPERATURE_F:
-                case Sts3xProdMeasureID.TEMPERATURE_TICKS:
+                case Sts3xProdMeasureID.TempMeasCelsius:
+                case Sts3xProdMeasureID.TempMeasFahrenheit:
+                case Sts3xProdMeasureID.TempMeasTickST:
                     limitLowSet = dlg.AlertLimits.LimitLowSet;
                     limitLowClear = dlg.AlertLimits.LimitLowClear;
                     limitHighSet = dlg.AlertLimits.LimitHighSet;
                     limitHighClear = dlg.AlertLimits.LimitHighClear;
                     break;
                 default:
-                    throw new Exception("CynedorSTS3xProduct.ReadAlertLimits: unknown Sts3xProdMeasureID enum.");
+                    throw new Exception("MonsunSTS3xProduct.ReadAlertLimits: unknown Sts3xProdMeasureID enum.");
             }
 
-            ((CynedorSTS3xProduct)SensorViewerControl.AppLayerManager.SensorProduct).WriteAlertLimits(CynedorSensor.CynedorAlertLimitID.LIMIT_LOW_SET, limitLowSet);
-            ((CynedorSTS3xProduct)SensorViewerControl.AppLayerManager.SensorProduct).WriteAlertLimits(CynedorSensor.CynedorAlertLimitID.LIMIT_LOW_CLEAR, limitLowClear);
-            ((CynedorSTS3xProduct)SensorViewerControl.AppLayerManager.SensorProduct).WriteAlertLimits(CynedorSensor.CynedorAlertLimitID.LIMIT_HIGH_SET, limitHighSet);
-            ((CynedorSTS3xProduct)SensorViewerControl.AppLayerManager.SensorProduct).WriteAlertLimits(CynedorSensor.CynedorAlertLimitID.LIMIT_HIGH_CLEAR, limitHighClear);
+            ((MonsunSTS3xProduct)SensorViewerControl.AppLayerManager.SensorProduct).WriteAlertLimits(MonsunSensor.MonsunAlertLimitID.LowSetLimit, limitLowSet);
+            ((MonsunSTS3xProduct)SensorViewerControl.AppLayerManager.SensorProduct).WriteAlertLimits(MonsunSensor.MonsunAlertLimitID.LowClearLimit, limitLowClear);
+            ((MonsunSTS3xProduct)SensorViewerControl.AppLayerManager.SensorProduct).WriteAlertLimits(MonsunSensor.MonsunAlertLimitID.HighSetLimit, limitHighSet);
+            ((MonsunSTS3xProduct)SensorViewerControl.AppLayerManager.SensorProduct).WriteAlertLimits(MonsunSensor.MonsunAlertLimitID.HighClearLimit, limitHighClear);
         }
         #endregion
         #region 

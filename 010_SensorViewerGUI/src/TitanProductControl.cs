@@ -110,7 +110,7 @@ namespace SensorViewerGUI
         {
             try
             {
-                AppLayerError.Type err = AppLayerError.Type.NO_ERROR;
+                AppLayerError.Type err = AppLayerError.Type.NoError;
 
                 // Check whether the AppLayerManager is initialized and system loaded
                 if (SensorViewerControl.AppLayerManager == null || !SensorViewerControl.AppLayerManager.SystemLoaded)
@@ -124,7 +124,7 @@ namespace SensorViewerGUI
                     err = SensorViewerControl.AppLayerManager.SensorProduct.SetResolution(curMeas, aResolution);
                 }
 
-                if (err == AppLayerError.Type.NO_ERROR)
+                if (err == AppLayerError.Type.NoError)
                     WriteToolStripStatusLable("OK", false);
                 else
                     WriteToolStripStatusLable("Error: " + AppLayerError.Translate(err), true);
@@ -144,7 +144,7 @@ namespace SensorViewerGUI
         {
             try
             {
-                AppLayerError.Type err = AppLayerError.Type.NO_ERROR;
+                AppLayerError.Type err = AppLayerError.Type.NoError;
 
                 // Check whether the AppLayerManager is initialized and system loaded
                 if (SensorViewerControl.AppLayerManager == null || !SensorViewerControl.AppLayerManager.SystemLoaded)
@@ -170,11 +170,11 @@ namespace SensorViewerGUI
                     }
                     // The items are boxed ints, so the lookup by value finds the matching entry,
                     // for example 14 among 9 to 16.
-                    if (err == AppLayerError.Type.NO_ERROR)
+                    if (err == AppLayerError.Type.NoError)
                         _CBoxResolution.SelectedItem = res;
                 }
 
-                if (err == AppLayerError.Type.NO_ERROR)
+                if (err == AppLayerError.Type.NoError)
                     WriteToolStripStatusLable("OK", false);
                 else
                     WriteToolStripStatusLable("Error: " + AppLayerError.Translate(err), true);
@@ -194,7 +194,7 @@ namespace SensorViewerGUI
                 // The cast requires the product to be a TitanProduct. Any other type throws, the
                 // exception goes to the dialog, and the label keeps its previous text.
                 err = ((TitanProduct)SensorViewerControl.AppLayerManager.SensorProduct).GetProductSerial(out serial);
-                if (err == AppLayerError.Type.NO_ERROR)
+                if (err == AppLayerError.Type.NoError)
                 {
                     // Zero-pads to ten digits: 12345 becomes "0000012345". Longer serials are
                     // shown unchanged.
@@ -220,7 +220,7 @@ namespace SensorViewerGUI
                 AppLayerError.Type err;
                 string articleCode;
                 err = ((TitanProduct)SensorViewerControl.AppLayerManager.SensorProduct).GetProductArticleCode(out articleCode);
-                if (err == AppLayerError.Type.NO_ERROR)
+                if (err == AppLayerError.Type.NoError)
                 {
                     _LblArticleCodeVal.Text = articleCode;
                     WriteToolStripStatusLable("OK", false);
@@ -246,7 +246,7 @@ namespace SensorViewerGUI
                 // The scale factor is an unsigned 16-bit value, so the label shows a decimal
                 // number from 0 to 65535.
                 err = ((TitanProduct)SensorViewerControl.AppLayerManager.SensorProduct).GetScaleFactorFlow(out scalefactor);
-                if (err == AppLayerError.Type.NO_ERROR)
+                if (err == AppLayerError.Type.NoError)
                 {
                     _LblScaleFactorVal.Text = scalefactor.ToString();
                     WriteToolStripStatusLable("OK", false);

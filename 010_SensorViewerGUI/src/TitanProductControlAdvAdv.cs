@@ -60,7 +60,7 @@ namespace SensorViewerGUI
                 //
                 // Initialize the register access
                 //
-                if (AppLayerManager.SensorProduct.GetType() == typeof(SensorViewer.TitanProduct))
+                if (AppLayerManager.SensorProduct is SensorViewer.TitanProduct)
                     _TitanProduct = (SensorViewer.TitanProduct)AppLayerManager.SensorProduct;
                 else
                     throw new Exception("TitanProductControlAdv.Initialize: The loaded product (" 
@@ -124,7 +124,7 @@ namespace SensorViewerGUI
                     //
                     // Update the Window
                     //
-                    if (_TitanRegisters[aRegisterIndex].Value.AccessRights == RegInfo.AccRight.ACC_NONE)
+                    if (_TitanRegisters[aRegisterIndex].Value.AccessRights == RegInfo.AccRight.Read)
                     {
                         _TbxRegisterContent.ReadOnly = true;
                         _BtnRegWrite.Enabled = false;
@@ -139,7 +139,7 @@ namespace SensorViewerGUI
                     AppLayerError.Type err;
                     ushort registerValue;
                     err = _TitanProduct.ReadRegister(_TitanRegisters[aRegisterIndex].Key, out registerValue);
-                    if (err == AppLayerError.Type.OK)
+                    if (err == AppLayerError.Type.NoError)
                     {
                         // The cast is only for formatting; any ushort, 0 to 65535, fits in an int.
                         _TbxRegisterContent.Text = ConversionHelper.IntToHexStr((int)registerValue, 4);
@@ -186,7 +186,7 @@ namespace SensorViewerGUI
 
                 AppLayerError.Type err = _TitanProduct.WriteRegister(_TitanRegisters[_CBoxRegister.SelectedIndex].Key, registerValue);
 
-                if (err == AppLayerError.Type.OK)
+                if (err == AppLayerError.Type.NoError)
                 {
                     WriteToolStripStatusLable("OK", false);
                     _TbxRegisterContent.BackColor = _ColorOk;
@@ -296,7 +296,7 @@ namespace SensorViewerGUI
                 ushort data;
                 AppLayerError.Type err = _TitanProduct.ReadEeprom(address, out data);
 
-                if (err == AppLayerError.Type.OK)
+                if (err == AppLayerError.Type.NoError)
                 {
                     if (_CbxDataHex.Checked)
                         _TbxData.Text = ConversionHelper.IntToHexStr((int)data, 4);
