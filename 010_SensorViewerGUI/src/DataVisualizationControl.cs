@@ -93,7 +93,7 @@ namespace SensorViewerGUI
             foreach (int channel in _SensorProduct.GetListOfEnabledMeasureChannels())
             {
                 MeasureInfo measureInfo;
-                if (_SensorProduct.GetMeasureInfo(channel, out measureInfo) != AppLayerError.Type.NoError)
+                if (_SensorProduct.GetMeasureInfo(_SensorProduct.GetCurrentMeasurementType(channel), out measureInfo) != AppLayerError.Type.NoError)
                     continue;
 
                 RollingPointPairList points = new RollingPointPairList(ChartCapacity);
