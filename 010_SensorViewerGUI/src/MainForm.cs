@@ -50,10 +50,8 @@ namespace SensorViewerGUI
             {
                 if (aComHw == AppComHwType.SensorCable)
                     _AppLayerManager.LoadSystem(aComHw, aComHwConfigShdlc, aProduct, aComProtocolConfigShdlc);
-                else if (aProduct == AppProductType.Sht1x7x)
-                    _AppLayerManager.LoadSystem(aComHw, new ComHwConfigIoWarrior(ComHwConfigIoWarrior.IoWarriorInterfaceType.Sensibus), aProduct, new ComProtocolConfigSensibus(new CrcCalculatorPluto(), false, 0, 0x00, 1000));
                 else
-                    _AppLayerManager.LoadSystem(aComHw, new ComHwConfigIoWarrior(ComHwConfigIoWarrior.IoWarriorInterfaceType.I2C), aProduct, GetI2cConfig(aProduct));
+                    _AppLayerManager.LoadSystem(aComHw, GetStickComHwConfig(aProduct), aProduct, GetStickComProtocolConfig(aProduct));
 
                 ShowProductPanels(aComHw, aProduct);
                 _ToolStripStatusLabel.ForeColor = System.Drawing.Color.Black;
@@ -69,12 +67,24 @@ namespace SensorViewerGUI
         }
 
         /// <summary>
-        /// The datasheet's I2C address and the CRC of the sensor family of each product on the stick.
+        /// SHT1x/7x talks Sensibus, every other product on the stick I2C.
         /// </summary>
-        private static ComProtocolConfigI2c GetI2cConfig(AppProductType aProduct)
+        public static ComHwConfigIoWarrior GetStickComHwConfig(AppProductType aProduct)
+        {
+            return new ComHwConfigIoWarrior(aProduct == AppProductType.Sht1x7x ? ComHwConfigIoWarrior.IoWarriorInterfaceType.Sensibus : ComHwConfigIoWarrior.IoWarriorInterfaceType.I2C);
+        }
+
+        /// <summary>
+        /// The datasheet's address and the CRC of the sensor family of each product on the stick.
+        /// </summary>
+        public static ComProtocolConfig GetStickComProtocolConfig(AppProductType aProduct)
         {
             switch (aProduct)
             {
+                case AppProductType.Sht1x7x:
+                    return new ComProtocolConfigSensibus(new CrcCalculatorPluto(), false, 0, 0x00, 1000);
+                case AppProductType.AdcAds1100:
+                    return new ComProtocolConfigI2c(null, false, 0x48, 1000);
                 case AppProductType.Sdp600Series:
                 case AppProductType.LiquidFlowSensor_SF04:
                     return new ComProtocolConfigI2c(new CrcCalculatorTitan(), true, 0x40, 1000);

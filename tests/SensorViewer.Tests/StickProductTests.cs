@@ -39,13 +39,13 @@ namespace SensorViewer.Tests
             {
                 stick = new ComHwIoWarrior(new ComHwConfigIoWarrior(ComHwConfigIoWarrior.IoWarriorInterfaceType.I2C));
                 stick.OpenConnection();
-                product = new ArielProduct((IComHwI2c)stick, StickSettings.Ariel());
+                product = new ArielProduct((IComHwI2c)stick, new ComProtocolConfigI2c(new CrcCalculatorAriel(), true, 0x40, 1000));
                 product.Load();
             }
             else
             {
                 var type = (AppProductType)Enum.Parse(typeof(AppProductType), aSensor);
-                manager.LoadSystem(AppComHwType.IoWarrior, StickSettings.HwConfig(type), type, StickSettings.Protocol(type));
+                manager.LoadSystem(AppComHwType.IoWarrior, SensorViewerGUI.MainForm.GetStickComHwConfig(type), type, SensorViewerGUI.MainForm.GetStickComProtocolConfig(type));
                 product = manager.SensorProduct;
             }
             try
@@ -92,7 +92,7 @@ namespace SensorViewer.Tests
         {
             Environment.SetEnvironmentVariable("IOWKIT_SENSOR", "NoStick");
             var ex = Assert.Throws<Exception>(() => new AppLayerManager().LoadSystem(AppComHwType.IoWarrior,
-                StickSettings.HwConfig(AppProductType.Sht3x), AppProductType.Sht3x, StickSettings.Protocol(AppProductType.Sht3x)));
+                SensorViewerGUI.MainForm.GetStickComHwConfig(AppProductType.Sht3x), AppProductType.Sht3x, SensorViewerGUI.MainForm.GetStickComProtocolConfig(AppProductType.Sht3x)));
             Assert.Contains("Could not connect to USB stick", ex.Message);
         }
     }
