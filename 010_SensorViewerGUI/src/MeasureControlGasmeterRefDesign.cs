@@ -490,7 +490,7 @@ namespace SensorViewerGUI
                 // select Test Mode.
                 this._ComboboxMeasurementMode.SelectedItem = GasmeterMeasureMode.Test_Mode;
             }
-            else if ((this._GasmeterProduct.QuickMeasureIntervalMs == 2000) && (this._GasmeterProduct.AccurateMeasureIntervalMs == 20000) && (this._GasmeterProduct.GasRecognitionIntervalS == 86400))
+            else if ((this._GasmeterProduct.QuickMeasureIntervalMs == 2000) && (this._GasmeterProduct.AccurateMeasureIntervalMs == 30000) && (this._GasmeterProduct.GasRecognitionIntervalS == 86400))
             {
                 // Gasmeter Mode likewise needs its own exact triple; its gas recognition interval
                 // of 86400 s is one day.
