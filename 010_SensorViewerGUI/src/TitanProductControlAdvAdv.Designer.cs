@@ -14,6 +14,7 @@ namespace SensorViewerGUI
             this._GroupBox = new System.Windows.Forms.GroupBox();
             this.tableLayoutPanel1 = new System.Windows.Forms.TableLayoutPanel();
             this.panel1 = new System.Windows.Forms.Panel();
+            this.panel2 = new System.Windows.Forms.Panel();
             this._BtnEepromWrite = new System.Windows.Forms.Button();
             this._BtnEepromRead = new System.Windows.Forms.Button();
             this._CbxDataHex = new System.Windows.Forms.CheckBox();
@@ -49,6 +50,7 @@ namespace SensorViewerGUI
             this.tableLayoutPanel1.ColumnCount = 2;
             this.tableLayoutPanel1.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 35F));
             this.tableLayoutPanel1.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 65F));
+            this.tableLayoutPanel1.Controls.Add(this.panel2, 0, 0);
             this.tableLayoutPanel1.Controls.Add(this.panel1, 1, 0);
             this.tableLayoutPanel1.Dock = System.Windows.Forms.DockStyle.Fill;
             this.tableLayoutPanel1.Location = new System.Drawing.Point(3, 16);
@@ -75,6 +77,17 @@ namespace SensorViewerGUI
             this.panel1.Size = new System.Drawing.Size(348, 83);
             this.panel1.TabIndex = 1;
             // 
+            // panel2
+            // 
+            this.panel2.Controls.Add(this._BtnRegWrite);
+            this.panel2.Controls.Add(this._TbxRegisterContent);
+            this.panel2.Controls.Add(this._CBoxRegister);
+            this.panel2.Controls.Add(this._LblRegAccessHeader);
+            this.panel2.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.panel2.ForeColor = System.Drawing.SystemColors.ControlText;
+            this.panel2.Name = "panel2";
+            this.panel2.TabIndex = 0;
+            // 
             // _BtnEepromWrite
             // 
             this._BtnEepromWrite.ForeColor = System.Drawing.SystemColors.ControlText;
@@ -84,6 +97,7 @@ namespace SensorViewerGUI
             this._BtnEepromWrite.TabIndex = 8;
             this._BtnEepromWrite.Text = "Write";
             this._BtnEepromWrite.UseVisualStyleBackColor = true;
+            this._BtnEepromWrite.Click += new System.EventHandler(this._BtnEepromWrite_Click);
             // 
             // _BtnEepromRead
             // 
@@ -242,6 +256,7 @@ namespace SensorViewerGUI
         private System.Windows.Forms.Label _LblRegAccessHeader;
         private System.Windows.Forms.Button _BtnRegWrite;
         private System.Windows.Forms.Panel panel1;
+        private System.Windows.Forms.Panel panel2;
         private System.Windows.Forms.Label _LblEepromAccessHeader;
         private System.Windows.Forms.CheckBox _CbxDataHex;
         private System.Windows.Forms.CheckBox _CbxAddressHex;

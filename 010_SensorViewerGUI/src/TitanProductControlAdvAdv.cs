@@ -1,5 +1,5 @@
 /*
- * Lets the user read and write the registers of the loaded Titan product and read EEPROM words.
+ * Lets the user read and write the registers and the EEPROM words of the loaded Titan product.
  * Each result goes to the shared status label, and the edited text box turns green or red.
  * Initialize must run once the system is loaded: it binds the product, fills the register list and
  * selects the first entry, and that selection reads the first register at once. The hex check
@@ -312,6 +312,32 @@ namespace SensorViewerGUI
                     _TbxData.BackColor = _ColorError;
                     WriteToolStripStatusLable("Error: " + AppLayerError.Translate(err), true);
                 }
+            }
+            catch (Exception exc)
+            {
+                MessageBox.Show(exc.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+        }
+
+        /// <summary>
+        /// Writes the data word, in the base chosen by the data check box, to the address in the
+        /// base chosen by the address check box. A value outside 0 to 65535 throws before the
+        /// device is called.
+        /// </summary>
+        private void _BtnEepromWrite_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                int address = _CbxAddressHex.Checked ? ConversionHelper.HexStrToInt(_TbxAddress.Text) : Convert.ToInt32(_TbxAddress.Text);
+                ushort data = Convert.ToUInt16(_CbxDataHex.Checked ? ConversionHelper.HexStrToInt(_TbxData.Text) : Convert.ToInt32(_TbxData.Text));
+
+                AppLayerError.Type err = _TitanProduct.WriteEeprom(address, data);
+
+                _TbxData.BackColor = err == AppLayerError.Type.NoError ? _ColorOk : _ColorError;
+                if (err == AppLayerError.Type.NoError)
+                    WriteToolStripStatusLable("OK", false);
+                else
+                    WriteToolStripStatusLable("Error: " + AppLayerError.Translate(err), true);
             }
             catch (Exception exc)
             {
