@@ -7,7 +7,6 @@
  */
 using System;
 using System.Collections.Generic;
-using System.Windows.Forms;
 using Melmevan.SHDLC.SensorCable;
 
 namespace SensorViewer
@@ -199,102 +198,7 @@ namespace SensorViewer
 
         protected override void MeasureThread(object aMeasureThreadData)
         {
-            DateTimePrecise lTimePrecise = new DateTimePrecise(10);
-            DateTime lReferenceTime, lStartTime, lStopTime;
-            MeasEventData lEventData;
-            MeasureInfo lInfo;
-            UInt64 lSampleCnt = 0;
-            System.Diagnostics.Stopwatch lEvntInterval = new System.Diagnostics.Stopwatch();
-
-            try
-            {
-                try
-                {
-                    lEventData = new MeasEventData(new List<int> { 0 });
-                    lEventData.TimeStampFormat = TimeStampFormat;
-                    GetMeasureInfo(0, out lInfo);
-                    lEventData.SetMeasureChannelInfo(0, lInfo);
-
-                    ConfigureMeasurement(_MeasurementChannel[0]);
-                    mDevice.StartContinuousMeasurement(Convert.ToUInt16(MeasureThreadLoopDelayMs));
-
-                    // In Absolute format the reference is tick zero, so timestamps are clock
-                    // values; otherwise they count from the moment measurement started.
-                    if (TimeStampFormat == TimeInfoFormat.Absolute)
-                    {
-                        lReferenceTime = new DateTime(0);
-                    }
-                    else
-                    {
-                        lReferenceTime = lTimePrecise.Now;
-                    }
-                    lStartTime = new DateTime((lTimePrecise.Now - lReferenceTime).Ticks);
-                    lEvntInterval.Start();
-                }
-                catch (System.Exception)
-                {
-                    mDevice.StopContinuousMeasurement();
-                    MeasureThreadStopRequested = true;
-                    SendAfterMeasureThreadStopedEvent();
-                    Application.DoEvents();
-                    throw;
-                }
-
-                while (MeasureThreadStopRequested == false)
-                {
-                    UInt16[] lValues = mDevice.GetContinuousMeasurementsUnsigned();
-                    lStopTime = new DateTime((lTimePrecise.Now - lReferenceTime).Ticks);
-
-                    // The values of one read are spread evenly from the previous read to now.
-                    for (int i = 0; i < lValues.Length; i++)
-                    {
-                        DateTime lTime = new DateTime(lStartTime.Ticks + (lStopTime - lStartTime).Ticks * (i + 1) / lValues.Length);
-                        lEventData.Add(lSampleCnt, lTime, new Dictionary<int, MeasSample> {
-                            { 0, new MeasSample(AppLayerError.Type.NoError, ToMeasValue(_MeasurementChannel[0], lValues[i])) }
-                        });
-                        lSampleCnt++;
-                    }
-
-                    if (lEvntInterval.ElapsedMilliseconds >= MeasureDataEventIntervalMinMs)
-                    {
-                        if (lEventData.NoOfEntries != 0)
-                        {
-                            SendNewMeasureDataEvent((MeasEventData)lEventData.Clone());
-                            lEventData.Clear();
-                        }
-                        lEvntInterval.Reset();
-                        lEvntInterval.Start();
-                    }
-
-                    lStartTime = lStopTime;
-                    System.Threading.Thread.Sleep(10);
-                }
-            }
-            catch (System.Exception lException)
-            {
-                MessageBox.Show("Error: " + lException.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                Application.DoEvents();
-                SendAfterMeasureThreadStopedEvent();
-                Application.DoEvents();
-            }
-            finally
-            {
-                mDevice.StopContinuousMeasurement();
-                _MeasureThreadRunning = false;
-            }
-        }
-
-
-        protected override void CheckMeasurtThreadData(MeasureThreadData aMeasureThreadData)
-        {
-            if (aMeasureThreadData != null)
-            {
-                var lMeasureDataType = aMeasureThreadData.GetType();
-                if ((lMeasureDataType.IsSubclassOf(typeof(MeasureThreadData)) == false) && (lMeasureDataType != typeof(MeasureThreadData)))
-                {
-                    throw new System.Exception("ScAtlasProduct.CheckMeasurtThreadData: The measure thread data must be a MeasureThreadData object.");
-                }
-            }
+            RunContinuousMeasurement(mDevice, ConfigureMeasurement, ToMeasValue);
         }
         #endregion
 
