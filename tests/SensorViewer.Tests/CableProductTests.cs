@@ -24,6 +24,7 @@ namespace SensorViewer.Tests
         public void G3_ProductLoadsAndMeasures(AppProductType aProduct, string aSensor, int aAddress, double aMin, double aMax)
         {
             Environment.SetEnvironmentVariable("SHDLC_SIM_SENSOR", aSensor);
+            Environment.SetEnvironmentVariable("SHDLC_SIM_BUS", null);
             var manager = new AppLayerManager();
             try
             {
@@ -56,6 +57,7 @@ namespace SensorViewer.Tests
         public void G3_GasMeterRelativeTimeFollowsTheMeasureInterval()
         {
             Environment.SetEnvironmentVariable("SHDLC_SIM_SENSOR", "sf06");
+            Environment.SetEnvironmentVariable("SHDLC_SIM_BUS", null);
             var manager = new AppLayerManager();
             try
             {

@@ -15,6 +15,7 @@ namespace SensorViewer.Tests
         public void AppLoadFormSwitchesHardwareAndScansTheCable()
         {
             Environment.SetEnvironmentVariable("SHDLC_SIM_SENSOR", "sf06");
+            Environment.SetEnvironmentVariable("SHDLC_SIM_BUS", null);
             using (var form = new AppLoadForm(new AppLayerManager()))
             {
                 form.Show();

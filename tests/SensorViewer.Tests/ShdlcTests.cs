@@ -15,6 +15,7 @@ namespace SensorViewer.Tests
         private static ShdlcConnection OpenPort(string aPort, string aSensor)
         {
             Environment.SetEnvironmentVariable("SHDLC_SIM_SENSOR", aSensor);
+            Environment.SetEnvironmentVariable("SHDLC_SIM_BUS", null);
             var connection = new ShdlcConnection();
             connection.Open(aPort + ", 115200");
             return connection;
