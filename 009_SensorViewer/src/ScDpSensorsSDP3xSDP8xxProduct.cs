@@ -282,37 +282,8 @@ namespace SensorViewer
             {
                 throw new Exception("ScDpSensorsSDP3xSDP8xxProduct.Measure: channel number is out of range.");
             }
-            _Device.StopContinuousMeasurement();
-            _Device.ClearBuffer();
-            if (_MacroArguments == null)
-            {
-                _Device.StartContMeasurementWithCommand(Convert.ToUInt16(MeasureThreadLoopDelayMs), _MacroAddress);
-            }
-            else
-            {
-                _Device.StartContMeasurementWithParameter(Convert.ToUInt16(MeasureThreadLoopDelayMs), _MacroAddress, _MacroArguments);
-            }
-            try
-            {
-                DateTime lTimeout = DateTime.Now.AddMilliseconds(MeasureThreadLoopDelayMs + 1000);
-                uint lLost;
-                ushort lRemaining, lChannels;
-                short[] lData = _Device.GetInterlacedBufferSigned(out lLost, out lRemaining, out lChannels);
-                while (lData.Length < 3)
-                {
-                    if (DateTime.Now > lTimeout)
-                    {
-                        throw new TimeoutException("ScDpSensorsSDP3xSDP8xxProduct.Measure: no measurement from the sensor cable.");
-                    }
-                    System.Threading.Thread.Sleep(10);
-                    lData = _Device.GetInterlacedBufferSigned(out lLost, out lRemaining, out lChannels);
-                }
-                aMeasValue = new MeasValLin((float)lData[aChannel] / _ScaleFactor[aChannel]);
-            }
-            finally
-            {
-                _Device.StopContinuousMeasurement();
-            }
+            short[] lData = ReadInterlacedRow(_Device, _MacroAddress, _MacroArguments);
+            aMeasValue = new MeasValLin((float)lData[aChannel] / _ScaleFactor[aChannel]);
             return AppLayerError.Type.NoError;
         }
 

@@ -354,37 +354,8 @@ namespace SensorViewer
             {
                 throw new System.Exception("ScErisSensorProduct.Measure: channel number is out of range.");
             }
-            mDevice.StopContinuousMeasurement();
-            mDevice.ClearBuffer();
-            if (mMacroArguments == null)
-            {
-                mDevice.StartContMeasurementWithCommand(Convert.ToUInt16(MeasureThreadLoopDelayMs), mMacroAddress);
-            }
-            else
-            {
-                mDevice.StartContMeasurementWithParameter(Convert.ToUInt16(MeasureThreadLoopDelayMs), mMacroAddress, mMacroArguments);
-            }
-            try
-            {
-                DateTime lTimeout = DateTime.Now.AddMilliseconds(MeasureThreadLoopDelayMs + 1000);
-                uint lLost;
-                ushort lRemaining, lChannels;
-                short[] lData = mDevice.GetInterlacedBufferSigned(out lLost, out lRemaining, out lChannels);
-                while (lData.Length < 3)
-                {
-                    if (DateTime.Now > lTimeout)
-                    {
-                        throw new TimeoutException("ScErisSensorProduct.Measure: no measurement from the sensor cable.");
-                    }
-                    System.Threading.Thread.Sleep(10);
-                    lData = mDevice.GetInterlacedBufferSigned(out lLost, out lRemaining, out lChannels);
-                }
-                aMeasValue = new MeasValLin(((float)lData[aChannel] - (float)mOffset[aChannel]) / mScaleFactor[aChannel]);
-            }
-            finally
-            {
-                mDevice.StopContinuousMeasurement();
-            }
+            short[] lData = ReadInterlacedRow(mDevice, mMacroAddress, mMacroArguments);
+            aMeasValue = new MeasValLin(((float)lData[aChannel] - (float)mOffset[aChannel]) / mScaleFactor[aChannel]);
             return AppLayerError.Type.NoError;
         }
 

@@ -1,7 +1,8 @@
 /*
  * Declares an abstract base, so cable-attached products get their hardware link and protocol
  * settings only through the one constructor, which forwards them to SensorProductShdlc. It also
- * holds the continuous measurement thread the single-channel cable flow sensors share.
+ * holds the continuous measurement thread the single-channel cable flow sensors share and the
+ * single interlaced read of the SF06 and SDP products.
  */
 using System;
 using System.Collections.Generic;
@@ -138,6 +139,44 @@ namespace SensorViewer
                 {
                     throw new System.Exception("SensorProductSensorCable.CheckMeasurtThreadData: The measure thread data must be a MeasureThreadData object.");
                 }
+            }
+        }
+        /// <summary>
+        /// One interlaced row (flow, temperature, custom) as the measurement thread reads it: the
+        /// macro runs in continuous mode until the first row arrives, then it is stopped again.
+        /// </summary>
+        protected short[] ReadInterlacedRow(SensorCableFlowSensor aDevice, UInt16 aMacroAddress, Byte[] aMacroArguments)
+        {
+            aDevice.StopContinuousMeasurement();
+            aDevice.ClearBuffer();
+            if (aMacroArguments == null)
+            {
+                aDevice.StartContMeasurementWithCommand(Convert.ToUInt16(MeasureThreadLoopDelayMs), aMacroAddress);
+            }
+            else
+            {
+                aDevice.StartContMeasurementWithParameter(Convert.ToUInt16(MeasureThreadLoopDelayMs), aMacroAddress, aMacroArguments);
+            }
+            try
+            {
+                DateTime lTimeout = DateTime.Now.AddMilliseconds(MeasureThreadLoopDelayMs + 1000);
+                uint lLost;
+                ushort lRemaining, lChannels;
+                short[] lData = aDevice.GetInterlacedBufferSigned(out lLost, out lRemaining, out lChannels);
+                while (lData.Length < 3)
+                {
+                    if (DateTime.Now > lTimeout)
+                    {
+                        throw new TimeoutException(GetType().Name + ".Measure: no measurement from the sensor cable.");
+                    }
+                    System.Threading.Thread.Sleep(10);
+                    lData = aDevice.GetInterlacedBufferSigned(out lLost, out lRemaining, out lChannels);
+                }
+                return lData;
+            }
+            finally
+            {
+                aDevice.StopContinuousMeasurement();
             }
         }
         #endregion
