@@ -177,26 +177,7 @@ namespace SensorViewerGUI
 
         private void UpdateProductSerial()
         {
-            try
-            {
-                AppLayerError.Type err;
-                ulong serial;
-                err = SensorViewerControl.AppLayerManager.SensorProduct.GetProductSerial(out serial);
-                if (err == AppLayerError.Type.NoError)
-                {
-                    _LblSerialVal.Text = serial.ToString().PadLeft(10, '0');
-                    WriteToolStripStatusLable("OK", false);
-                }
-                else
-                {
-                    _LblSerialVal.Text = "-";
-                    WriteToolStripStatusLable("Error: " + AppLayerError.Translate(err), true);
-                }
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show(ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-            }
+            ShowProductSerial(_LblSerialVal);
         }
 
         private void UpdateProductArticleCode()
