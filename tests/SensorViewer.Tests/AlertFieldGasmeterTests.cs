@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using SensorViewerGUI;
 using Xunit;
@@ -12,49 +11,6 @@ namespace SensorViewer.Tests
     // field (G10), gas-meter settings and gas recognition (G11).
     public class AlertFieldGasmeterTests
     {
-        // Runs aAction on the dialog named aName (any modal one for null) once the next click has
-        // opened it (ShowDialog blocks).
-        private static Timer OnDialog(string aName, Action<Form> aAction)
-        {
-            Timer timer = new Timer { Interval = 50 };
-            timer.Tick += (s, e) =>
-            {
-                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => aName == null ? f.Modal : f.Name == aName);
-                if (dialog == null || !dialog.Visible)
-                    return;
-                timer.Dispose();
-                aAction(dialog);
-            };
-            timer.Start();
-            return timer;
-        }
-
-        // Clicks aButton and handles the dialog it opens with aAction, which closes it.
-        private static void WithDialog(Form aForm, string aButton, string aDialog, Action<Form> aAction)
-        {
-            bool done = false;
-            using (OnDialog(aDialog, d => { aAction(d); done = true; }))
-            {
-                GuiDriver.Click(aForm, aButton);
-                GuiDriver.WaitFor(() => done);
-            }
-        }
-
-        // Mono's DoEvents raises no Idle, on which the panels update their controls.
-        private static bool Idle()
-        {
-            Application.RaiseIdle(EventArgs.Empty);
-            return true;
-        }
-
-        // Chooses an item as the user does, raising SelectionChangeCommitted.
-        private static void Choose(ComboBox aBox, object aItem)
-        {
-            aBox.SelectedItem = aItem;
-            typeof(ComboBox).GetMethod("OnSelectionChangeCommitted", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(aBox, new object[] { EventArgs.Empty });
-            GuiDriver.Pump(0);
-        }
-
         // The temperature group of an alert-limit dialog (Monsun shows humidity beside it).
         private static Control TempLimits(Form aDialog)
         {
@@ -85,18 +41,20 @@ namespace SensorViewer.Tests
                 string dialogName = aProduct == AppProductType.Sht3x ? "MonsunAlertConfig" : "Sts3xAlertConfig";
                 Label indicator = GuiDriver.Find<Label>(form, "_LabTempAlert");
                 decimal shown = 0, former = 0;
+                System.Collections.Generic.List<string> opened = new System.Collections.Generic.List<string>();
 
-                WithDialog(form, "_BtnAlertConfig", dialogName, d =>
+                GuiDriver.User(() => GuiDriver.Click(form, "_BtnAlertConfig"), d =>
                 {
+                    opened.Add(d.Name);
                     NumericUpDown highSet = GuiDriver.Find<NumericUpDown>(TempLimits(d), "_NbrUpDownHighSet");
                     former = highSet.Value;
                     GuiDriver.Find<NumericUpDown>(TempLimits(d), "_NbrUpDownHighClear").Value = -45M + 189 * 0.341796875M;
                     highSet.Value = -45M + 190 * 0.341796875M;   // 19.94 degC
-                    GuiDriver.Click(d, "_BtnOK");
                 });
                 Assert.InRange(former, 50M, 70M);   // the sensor's default, about 60 degC
-                WithDialog(form, "_BtnAlertConfig", dialogName, d =>
+                GuiDriver.User(() => GuiDriver.Click(form, "_BtnAlertConfig"), d =>
                 {
+                    opened.Add(d.Name);
                     shown = GuiDriver.Find<NumericUpDown>(TempLimits(d), "_NbrUpDownHighSet").Value;
                     GuiDriver.Click(d, "_BtnCancel");
                 });
@@ -107,14 +65,15 @@ namespace SensorViewer.Tests
                 product.Measure(0, out value);
                 GuiDriver.WaitFor(() => indicator.BackColor == Color.Red);
 
-                WithDialog(form, "_BtnAlertConfig", dialogName, d =>
+                GuiDriver.User(() => GuiDriver.Click(form, "_BtnAlertConfig"), d =>
                 {
+                    opened.Add(d.Name);
                     GuiDriver.Find<NumericUpDown>(TempLimits(d), "_NbrUpDownHighSet").Value = former;
                     GuiDriver.Find<NumericUpDown>(TempLimits(d), "_NbrUpDownHighClear").Value = former - 1M;
-                    GuiDriver.Click(d, "_BtnOK");
                 });
                 product.Measure(0, out value);
                 GuiDriver.WaitFor(() => indicator.BackColor == Color.LightGray);
+                Assert.Equal(new[] { dialogName, dialogName, dialogName }, opened);
                 form.Close();
             }
         }
@@ -131,18 +90,21 @@ namespace SensorViewer.Tests
                 ComboBox field = GuiDriver.Find<ComboBox>(form, "_CBoxCalibField");
                 Assert.Equal(0, field.SelectedItem);
 
-                Choose(field, 2);
+                field.SelectedItem = 2;
+                GuiDriver.Raise(field, "OnSelectionChangeCommitted");
                 Assert.Equal(2, product.GetActiveCalibrationField());
                 Assert.Equal(2, field.SelectedItem);
                 Assert.Equal("1000", GuiDriver.Find<Label>(form, "_LblScaleFactorVal").Text);
 
                 object shown = null;
-                WithDialog(form, "_BtnEditDefaultCalibField", "ScLiquiFlowSelectDefaultForm", d =>
+                string opened = null;
+                GuiDriver.User(() => GuiDriver.Click(form, "_BtnEditDefaultCalibField"), d =>
                 {
+                    opened = d.Name;
                     shown = GuiDriver.Find<ComboBox>(d, "_CBoxSetting").SelectedItem;
                     GuiDriver.Find<ComboBox>(d, "_CBoxSetting").SelectedItem = 3;
-                    GuiDriver.Click(d, "_BtnOK");
                 });
+                Assert.Equal("ScLiquiFlowSelectDefaultForm", opened);
                 Assert.Equal(0, shown);
                 Assert.Equal(3, product.GetActiveCalibrationField());
                 Assert.Equal(3, field.SelectedItem);
@@ -167,15 +129,14 @@ namespace SensorViewer.Tests
                 for (int i = 0; i < boxes.Length; i++)
                     GuiDriver.Find<ComboBox>(form, boxes[i]).SelectedItem = chosen[i];
 
-                string errorBox = null;
-                using (OnDialog(null, d => { errorBox = d.Text; d.Close(); }))   // no error box on the way
+                GuiDriver.User(() =>   // no error box on the way
                 {
                     GuiDriver.Click(form, "_BtnRun");
                     Button force = GuiDriver.Find<Button>(form, "_BtnForceManualGasRecognition");
-                    GuiDriver.WaitFor(() => Idle() && force.Enabled);
+                    GuiDriver.WaitFor(() => force.Enabled);
                     GuiDriver.Click(form, "_BtnForceManualGasRecognition");
-                    GuiDriver.WaitFor(() => Idle() && force.Text == "Gas Recognition running...");
-                    GuiDriver.WaitFor(() => Idle() && force.Text == "Force Manual Gas Recognition", 10000);
+                    GuiDriver.WaitFor(() => force.Text == "Gas Recognition running...");
+                    GuiDriver.WaitFor(() => force.Text == "Force Manual Gas Recognition", 10000);
                     Assert.Equal(ShdlcGasMeterRefDesignProduct.ManualGasRecognitionState.GasRecognitionIdle, product.ManualGasRecognitionRequest);
                     GuiDriver.Click(form, "_BtnStop");
 
@@ -187,8 +148,7 @@ namespace SensorViewer.Tests
                     for (int i = 0; i < boxes.Length; i++)
                         GuiDriver.Find<ComboBox>(form, boxes[i]).SelectedIndex = 0;
                     panel.Initialize();
-                }
-                Assert.Null(errorBox);
+                });
                 Assert.Equal(chosen, boxes.Select(b => GuiDriver.Find<ComboBox>(form, b).SelectedItem));
                 form.Close();
             }

@@ -55,12 +55,54 @@ namespace SensorViewer.Tests
             Pump(0);
         }
 
+        public static void Raise(Control aControl, string aOnMethod)
+        {
+            aControl.GetType().GetMethod(aOnMethod, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(EventArgs) }, null).Invoke(aControl, new object[] { EventArgs.Empty });
+            Pump(0);
+        }
+
+        // Runs a user action while a timer answers the modal dialog it opens (aDialog sets its
+        // controls, then its OK is clicked unless aDialog closed it); a message box is closed and fails
+        // the test.
+        public static void User(Action aAction, Action<Form> aDialog = null)
+        {
+            string message = null;
+            using (Timer timer = new Timer { Interval = 50 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                    {
+                        if (form.GetType().Name == "MessageBoxForm")
+                        {
+                            message = (string)form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                            form.Close();
+                        }
+                        else if (form.Modal && aDialog != null)
+                        {
+                            aDialog(form);
+                            aDialog = null;
+                            if (form.DialogResult == DialogResult.None)
+                                Click(form, "_BtnOK");
+                        }
+                    }
+                };
+                timer.Start();
+                aAction();
+                Pump(100);
+            }
+            Assert.Null(message);
+            Assert.Null(aDialog);
+        }
+
+        // Mono's DoEvents raises no Idle, on which the panels update their controls.
         public static void Pump(int aMs)
         {
             Stopwatch watch = Stopwatch.StartNew();
             do
             {
                 Application.DoEvents();
+                Application.RaiseIdle(EventArgs.Empty);
                 System.Threading.Thread.Sleep(10);
             } while (watch.ElapsedMilliseconds < aMs);
         }

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using SensorViewerGUI;
 using Xunit;
@@ -20,13 +19,13 @@ namespace SensorViewer.Tests
         public void G6_TitanResolutionIsWrittenAndReadBack(AppProductType aProduct)
         {
             MainForm form = null;
-            User(() => form = GuiDriver.ConnectStick(aProduct));
+            GuiDriver.User(() => form = GuiDriver.ConnectStick(aProduct));
             using (form)
             {
                 ComboBox resolution = GuiDriver.Find<ComboBox>(GuiDriver.FindPanel<TitanProductControl>(form), "_CBoxResolution");
                 int chosen = (int)resolution.SelectedItem == 14 ? 13 : 14;
-                User(() => resolution.SelectedItem = chosen);
-                User(() => form.Connect(AppComHwType.IoWarrior, aProduct, null, null));
+                GuiDriver.User(() => resolution.SelectedItem = chosen);
+                GuiDriver.User(() => form.Connect(AppComHwType.IoWarrior, aProduct, null, null));
 
                 Assert.Equal(chosen, GuiDriver.Find<ComboBox>(GuiDriver.FindPanel<TitanProductControl>(form), "_CBoxResolution").SelectedItem);
                 Assert.Equal(chosen, Resolution());
@@ -40,16 +39,16 @@ namespace SensorViewer.Tests
         public void G6_CableLiquiFlowResolutionAndDefaultResolution()
         {
             MainForm form = null;
-            User(() => form = GuiDriver.ConnectCable(AppProductType.LiquidFlowSensor_SF04, "sf04"));
+            GuiDriver.User(() => form = GuiDriver.ConnectCable(AppProductType.LiquidFlowSensor_SF04, "sf04"));
             using (form)
             {
                 MeasureControlScLiquiFlowSensor panel = GuiDriver.FindPanel<MeasureControlScLiquiFlowSensor>(form);
                 ComboBox resolution = GuiDriver.Find<ComboBox>(panel, "_CBoxResolution");
-                User(() => { resolution.SelectedItem = 11; Raise(resolution, "OnSelectionChangeCommitted"); });
+                GuiDriver.User(() => { resolution.SelectedItem = 11; GuiDriver.Raise(resolution, "OnSelectionChangeCommitted"); });
                 Assert.Equal(11, Resolution());
 
                 int chosen = 0;
-                User(() => GuiDriver.Click(panel, "_BtnEditDefaultResolution"), dialog =>
+                GuiDriver.User(() => GuiDriver.Click(panel, "_BtnEditDefaultResolution"), dialog =>
                 {
                     ComboBox setting = (ComboBox)dialog.Controls["_CBoxSetting"];
                     setting.SelectedItem = chosen = (int)setting.SelectedItem == 13 ? 12 : 13;
@@ -70,24 +69,24 @@ namespace SensorViewer.Tests
         public void G7_TitanRegisterAndEepromAreWrittenAndReadBack(AppProductType aProduct)
         {
             MainForm form = null;
-            User(() => form = GuiDriver.ConnectStick(aProduct));
+            GuiDriver.User(() => form = GuiDriver.ConnectStick(aProduct));
             using (form)
             {
                 TitanProductControlAdvAdv panel = GuiDriver.FindPanel<TitanProductControlAdvAdv>(form);
                 TitanProduct product = (TitanProduct)SensorViewerControl.AppLayerManager.SensorProduct;
                 ComboBox register = GuiDriver.Find<ComboBox>(panel, "_CBoxRegister");
                 TextBox content = GuiDriver.Find<TextBox>(panel, "_TbxRegisterContent");
-                User(() => register.SelectedItem = "Advanced User Register");
+                GuiDriver.User(() => register.SelectedItem = "Advanced User Register");
                 ushort written = (ushort)(ConversionHelper.HexStrToInt(content.Text) ^ 0x0200);
-                User(() => { content.Text = ConversionHelper.IntToHexStr(written, 4); GuiDriver.Click(panel, "_BtnRegWrite"); });
-                User(() => { register.SelectedIndex = 0; register.SelectedItem = "Advanced User Register"; });
+                GuiDriver.User(() => { content.Text = ConversionHelper.IntToHexStr(written, 4); GuiDriver.Click(panel, "_BtnRegWrite"); });
+                GuiDriver.User(() => { register.SelectedIndex = 0; register.SelectedItem = "Advanced User Register"; });
                 Assert.Equal(ConversionHelper.IntToHexStr(written, 4), content.Text);
                 Assert.Equal(AppLayerError.Type.NoError, product.ReadRegister(TitanSensor.TitanRegID.AdvUserReg, out ushort value));
                 Assert.Equal(written, value);
 
                 TextBox data = GuiDriver.Find<TextBox>(panel, "_TbxData");
-                User(() => { GuiDriver.Find<TextBox>(panel, "_TbxAddress").Text = "0x0100"; data.Text = "0xBEEF"; GuiDriver.Click(panel, "_BtnEepromWrite"); });
-                User(() => { data.Text = "0x0000"; GuiDriver.Click(panel, "_BtnEepromRead"); });
+                GuiDriver.User(() => { GuiDriver.Find<TextBox>(panel, "_TbxAddress").Text = "0x0100"; data.Text = "0xBEEF"; GuiDriver.Click(panel, "_BtnEepromWrite"); });
+                GuiDriver.User(() => { data.Text = "0x0000"; GuiDriver.Click(panel, "_BtnEepromRead"); });
                 Assert.Equal("0xBEEF", data.Text);
                 Assert.Equal(AppLayerError.Type.NoError, product.ReadEeprom(0x100, out value));
                 Assert.Equal(0xBEEF, value);
@@ -102,13 +101,13 @@ namespace SensorViewer.Tests
         public void G8_HeaterCheckBoxSwitchesTheHeater(AppProductType aProduct)
         {
             MainForm form = null;
-            User(() => form = GuiDriver.ConnectStick(aProduct));
+            GuiDriver.User(() => form = GuiDriver.ConnectStick(aProduct));
             using (form)
             {
                 CheckBox heater = GuiDriver.Find<CheckBox>(form, "_CbxHeater");
-                User(() => heater.Checked = true);
+                GuiDriver.User(() => heater.Checked = true);
                 Assert.Equal(0x2000, Status() & 0x2000);
-                User(() => heater.Checked = false);
+                GuiDriver.User(() => heater.Checked = false);
                 Assert.Equal(0, Status() & 0x2000);
                 form.Close();
             }
@@ -120,19 +119,19 @@ namespace SensorViewer.Tests
         public void G8_CableLiquiFlowDefaultHeaterSetting()
         {
             MainForm form = null;
-            User(() => form = GuiDriver.ConnectCable(AppProductType.LiquidFlowSensor_SF04, "sf04"));
+            GuiDriver.User(() => form = GuiDriver.ConnectCable(AppProductType.LiquidFlowSensor_SF04, "sf04"));
             using (form)
             {
                 MeasureControlScLiquiFlowSensor panel = GuiDriver.FindPanel<MeasureControlScLiquiFlowSensor>(form);
                 bool keepOn = false;
-                User(() => GuiDriver.Click(panel, "_BtnEditDefaultHeaterSetting"), dialog =>
+                GuiDriver.User(() => GuiDriver.Click(panel, "_BtnEditDefaultHeaterSetting"), dialog =>
                 {
                     ((ComboBox)dialog.Controls["_CBoxSetting"]).SelectedItem = TitanSensor.HeaterPowerUpBehavior.NeverPoerUp;
                     CheckBox keep = dialog.Controls.OfType<CheckBox>().Single();
                     keep.Checked = keepOn = !keep.Checked;
                 });
                 object shown = null;
-                User(() => GuiDriver.Click(panel, "_BtnEditDefaultHeaterSetting"), dialog =>
+                GuiDriver.User(() => GuiDriver.Click(panel, "_BtnEditDefaultHeaterSetting"), dialog =>
                     shown = ((ComboBox)dialog.Controls["_CBoxSetting"]).SelectedItem + " " + dialog.Controls.OfType<CheckBox>().Single().Checked);
                 Assert.Equal("NeverPoerUp " + keepOn, shown);
                 ushort bits = (ushort)(((ScLiquiFlowSensorProduct)SensorViewerControl.AppLayerManager.SensorProduct).SensorCable.ReadDefaultRegister(Melmevan.SHDLC.SensorCable.TitanRegister.AdvUserRegister) & 0x7000);
@@ -156,44 +155,6 @@ namespace SensorViewer.Tests
             SensorProduct product = SensorViewerControl.AppLayerManager.SensorProduct;
             Assert.Equal(AppLayerError.Type.NoError, product.GetResolution(product.GetCurrentMeasurementType(0), out int resolution));
             return resolution;
-        }
-
-        private static void Raise(Control aControl, string aOnMethod)
-        {
-            aControl.GetType().GetMethod(aOnMethod, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(EventArgs) }, null).Invoke(aControl, new object[] { EventArgs.Empty });
-            GuiDriver.Pump(0);
-        }
-
-        // Runs a user action while a timer answers the modal dialog it opens (aDialog sets its
-        // controls, then its OK is clicked); a message box is closed and fails the test.
-        private static void User(Action aAction, Action<Form> aDialog = null)
-        {
-            string message = null;
-            using (Timer timer = new Timer { Interval = 50 })
-            {
-                timer.Tick += (s, e) =>
-                {
-                    foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
-                    {
-                        if (form.GetType().Name == "MessageBoxForm")
-                        {
-                            message = (string)form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-                            form.Close();
-                        }
-                        else if (form.Modal && aDialog != null)
-                        {
-                            aDialog(form);
-                            aDialog = null;
-                            GuiDriver.Click(form, "_BtnOK");
-                        }
-                    }
-                };
-                timer.Start();
-                aAction();
-                GuiDriver.Pump(100);
-            }
-            Assert.Null(message);
-            Assert.Null(aDialog);
         }
     }
 }
