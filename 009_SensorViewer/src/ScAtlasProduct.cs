@@ -180,18 +180,6 @@ namespace SensorViewer
             aArticleCode = mDevice.SensorItemNumber;
             return AppLayerError.Type.NoError;
         }
-
-
-        /// <summary>
-        /// Sensor cable object
-        /// </summary>
-        public SensorCableAtlas SensorCable
-        {
-            get
-            {
-                return mDevice;
-            }
-        }
         #endregion
 
         #region Measure thread

@@ -658,7 +658,7 @@ namespace SensorViewer
                 while (!MeasureThreadStopRequested)
                 {
                     // Fresh counter value for this pass; it serves both as the new-data test and
-                    // as the timestamp source when the format is not Local.
+                    // as the timestamp source when the format is not Absolute.
                     ulong volumeCounterInt;
 
                     // get volume

@@ -98,7 +98,7 @@ namespace SensorViewerGUI
         {
             try
             {
-                // error starts as SUCCESS, so when there is no current measurement type nothing is
+                // error starts as NoError, so when there is no current measurement type nothing is
                 // sent and the status still shows "OK".
                 AppLayerError.Type error = AppLayerError.Type.NoError; ;
 
@@ -113,7 +113,7 @@ namespace SensorViewerGUI
                     error = SensorViewerControl.AppLayerManager.SensorProduct.SetResolution(MeasurementType, aResolution);
                 }
 
-                // A failing SetResolution gives a non-SUCCESS code, which AppLayerError.Translate
+                // A failing SetResolution gives a code other than NoError, which AppLayerError.Translate
                 // turns into the text after "Error: ". The true argument marks the status as an
                 // error.
                 if (error == AppLayerError.Type.NoError)
@@ -146,7 +146,7 @@ namespace SensorViewerGUI
                 {
                     _AvailableResolutions = SensorViewerControl.AppLayerManager.SensorProduct.GetPossibleResolutions(MeasurementType);
                     int resolution;
-                    // resolution is only used when error is SUCCESS, which is why the selection
+                    // resolution is only used when error is NoError, which is why the selection
                     // below is guarded.
                     error = SensorViewerControl.AppLayerManager.SensorProduct.GetResolution(MeasurementType, out resolution);
 

@@ -1,8 +1,9 @@
 /*
  * Provides a visualization panel derived from SensorViewerControl: a ZedGraph chart of the
  * running measurement, one curve per enabled channel, and the value of the chosen MeasureFilter
- * per channel beside it. Initialize subscribes to the product's measure thread events and
- * Deinitialize drops them. The designer routes both Resize and Move to ResizeControl,
+ * per channel beside it. Each curve is named after the channel info its samples carry; the first
+ * failed sample of a run is shown in the status line. Initialize subscribes to the product's
+ * measure thread events and Deinitialize drops them and the curves. The designer routes both Resize and Move to ResizeControl,
  * which suspends layout and then resumes it with an immediate layout pass.
  */
 using System;
@@ -36,6 +37,7 @@ namespace SensorViewerGUI
         /// </summary>
         private readonly Dictionary<int, RollingPointPairList> _ChannelPoints = new Dictionary<int, RollingPointPairList>();
         private SensorProduct _SensorProduct;
+        private bool _SampleErrorShown;
 
         public DataVisualizationControl()
         {
@@ -64,6 +66,10 @@ namespace SensorViewerGUI
             _SensorProduct._BeforeMeasureThreadStartedEvent -= BeforeMeasureThreadStartedEventHandler;
             _SensorProduct._NewMeasureDataEvent -= NewMeasureDataEventHandler;
             _SensorProduct = null;
+            _ZedGraph.GraphPane.CurveList.Clear();
+            _ChannelPoints.Clear();
+            _LblFilteredValue.Text = "-";
+            _ZedGraph.Invalidate();
         }
 
         /// <summary>
@@ -77,7 +83,7 @@ namespace SensorViewerGUI
         }
 
         /// <summary>
-        /// Sets up one curve per enabled channel, labelled from its measure info, and the time axis.
+        /// Sets up one curve per enabled channel and the time axis.
         /// </summary>
         private void BeforeMeasureThreadStartedEventHandler(object sender)
         {
@@ -89,18 +95,13 @@ namespace SensorViewerGUI
             pane.XAxis.Type = absolute ? AxisType.Date : AxisType.Linear;
             pane.XAxis.Title.Text = absolute ? "Time" : "Time [s]";
             pane.YAxis.Title.Text = "";
+            _SampleErrorShown = false;
 
             foreach (int channel in _SensorProduct.GetListOfEnabledMeasureChannels())
             {
-                MeasureInfo measureInfo;
-                if (_SensorProduct.GetMeasureInfo(_SensorProduct.GetCurrentMeasurementType(channel), out measureInfo) != AppLayerError.Type.NoError)
-                    continue;
-
                 RollingPointPairList points = new RollingPointPairList(ChartCapacity);
                 _ChannelPoints[channel] = points;
-                pane.AddCurve(measureInfo.ProdMeasType.ToString(), points, _CurveColors[channel % _CurveColors.Length], SymbolType.None);
-                if (pane.YAxis.Title.Text.Length == 0)
-                    pane.YAxis.Title.Text = measureInfo.ProdMeasType.AxisLable() + " [" + measureInfo.UnitCode.ToUnitStringLog() + "]";
+                pane.AddCurve("", points, _CurveColors[channel % _CurveColors.Length], SymbolType.None);
             }
             _LblFilteredValue.Text = "-";
             _ZedGraph.AxisChange();
@@ -120,17 +121,29 @@ namespace SensorViewerGUI
 
         private void AddMeasureData(MeasEventData aMeasData)
         {
+            GraphPane pane = _ZedGraph.GraphPane;
             foreach (int channel in aMeasData.GetMeasureChannelNumbers())
             {
                 RollingPointPairList points = GetChannelPoints(channel);
                 if (points == null)
                     continue;
 
+                // The product fills each channel with its own quantity, which the event names.
+                MeasureInfo measureInfo = aMeasData.GetMeasureChannelInfo(channel);
+                pane.CurveList.Find(curve => curve.Points == points).Label.Text = measureInfo.ProdMeasType.ToString();
+                if (pane.CurveList[0].Points == points)
+                    pane.YAxis.Title.Text = measureInfo.ProdMeasType.AxisLable() + " [" + measureInfo.UnitCode.ToUnitStringLog() + "]";
+
                 for (int i = 0; i < aMeasData.NoOfEntries; i++)
                 {
                     MeasSample sample = aMeasData.GetMeasureSample(i, channel);
                     if (sample.Error == AppLayerError.Type.NoError)
                         points.Add(aMeasData.GetFormattedTimeStamp(aMeasData.TimeStampFormat, i), sample.GetDoubleValue());
+                    else if (!_SampleErrorShown)
+                    {
+                        WriteToolStripStatusLable("Error: " + AppLayerError.Translate(sample.Error), true);
+                        _SampleErrorShown = true;
+                    }
                 }
             }
             UpdateFilteredValue();

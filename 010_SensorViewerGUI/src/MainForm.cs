@@ -53,9 +53,10 @@ namespace SensorViewerGUI
                 else
                     _AppLayerManager.LoadSystem(aComHw, GetStickComHwConfig(aProduct), aProduct, GetStickComProtocolConfig(aProduct));
 
-                ShowProductPanels(aComHw, aProduct);
+                // Written first, so an error a panel reports while it initializes stays in view.
                 _ToolStripStatusLabel.ForeColor = System.Drawing.Color.Black;
                 _ToolStripStatusLabel.Text = "Connected: " + EnumHelper.GetDescription(aProduct);
+                ShowProductPanels(aComHw, aProduct);
             }
             catch (Exception ex)
             {

@@ -283,8 +283,8 @@ namespace SensorViewerGUI
             if (false == this._GasmeterProduct.MeasureThreadRunning) return;
 
             // The click only sets a request value on the product. The idle handler keeps the
-            // button disabled while that value reads Start or Running, and re-enables it once the
-            // value reads Idle.
+            // button disabled while that value reads GasRecognitionRequested or GasRecognitionStarted,
+            // and re-enables it once the value reads GasRecognitionIdle.
             try
             {
                 // Force the Manual Gas Recognition by changing the product object property ManualGasRecognitionRequest.
@@ -338,7 +338,7 @@ namespace SensorViewerGUI
                         this._BtnForceManualGasRecognition.Text = "Force Manual Gas Recognition";
                         break;
 
-                    // Start, which the click handler writes, and Running both count as in
+                    // Requested, which the click handler writes, and Started both count as in
                     // progress. Either state blocks a second request from the button.
                     case ShdlcGasMeterRefDesignProduct.ManualGasRecognitionState.GasRecognitionRequested:
                     case ShdlcGasMeterRefDesignProduct.ManualGasRecognitionState.GasRecognitionStarted:
@@ -540,7 +540,7 @@ namespace SensorViewerGUI
                     break;
                 case GasmeterUnitPrefixAndUnit.m3:
                     tempInfoPrefix = new Prefix(Prefix.PrefixEnum.kilo);
-                    // m3 reuses the StandardLiter unit with PrefixNormalForLonger, so the prefix
+                    // m3 reuses the StandardLiterUserDefined unit with the kilo prefix, so the prefix
                     // alone tells it apart from ls. UpdateControlsFromProduct uses that same
                     // distinction when reading back.
                     tempInfoUnit = new Unit(Unit.UnitEnum.StandardLiterUserDefined);
@@ -614,7 +614,7 @@ namespace SensorViewerGUI
             switch ((GasmeterMeasureMode)this._ComboboxMeasurementMode.SelectedItem)
             {
                 // Test Mode writes 1000 ms quick, 2000 ms accurate and 120 s gas recognition
-                // intervals. Each is cast to uint for the product properties.
+                // intervals.
                 case GasmeterMeasureMode.Test_Mode:
                     this._GasmeterProduct.QuickMeasureIntervalMs = 1000;
                     this._GasmeterProduct.AccurateMeasureIntervalMs = 2000;

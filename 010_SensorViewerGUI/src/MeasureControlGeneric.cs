@@ -197,7 +197,8 @@ namespace SensorViewerGUI
             // 
             // _TbxMeasureIntervalTime
             // 
-            _TbxMeasureIntervalTime.Location = new Point(311, 18);
+            // Right of the label as Mono draws it, which is wider than the 113 pixels given.
+            _TbxMeasureIntervalTime.Location = new Point(330, 18);
             _TbxMeasureIntervalTime.Name = "_TbxMeasureIntervalTime";
             _TbxMeasureIntervalTime.Size = new Size(45, 20);
             _TbxMeasureIntervalTime.TabIndex = 3;
@@ -245,7 +246,7 @@ namespace SensorViewerGUI
             _GroupBoxMeasureControl.ForeColor = Color.Gray;
             _GroupBoxMeasureControl.Location = new Point(0, 0);
             _GroupBoxMeasureControl.Name = "_GroupBoxMeasureControl";
-            _GroupBoxMeasureControl.Size = new Size(366, 90);
+            _GroupBoxMeasureControl.Size = new Size(382, 90);
             _GroupBoxMeasureControl.TabStop = false;
             _GroupBoxMeasureControl.Text = "Measurement Control";
             // 
@@ -253,7 +254,7 @@ namespace SensorViewerGUI
             // 
             Controls.Add(_GroupBoxMeasureControl);
             Name = "MeasureControlGeneric";
-            Size = new Size(366, 90);
+            Size = new Size(382, 90);
             _GroupBoxMeasureControl.ResumeLayout(false);
             _GroupBoxMeasureControl.PerformLayout();
             ResumeLayout(false);

@@ -381,7 +381,7 @@ namespace SensorViewerGUI
             // UpdateGuiFromDut sets SelectedItem in code, it does not send a new resolution back.
             try
             {
-                // Stays Ok when no measurement type is current, so that case reports OK without
+                // Stays NoError when no measurement type is current, so that case reports OK without
                 // writing anything.
                 AppLayerError.Type error = AppLayerError.Type.NoError;
 
