@@ -22,13 +22,14 @@ namespace Melmevan.Calc
         /// </summary>
         private static readonly List<Int32> _Primes = new List<int>();
         /// <summary>
-        /// The last candidate tested by this instance; the enumerator continues from here.
+        /// The last candidate tested by this instance; the enumerator continues from the last cached prime.
         /// </summary>
         private int _LastChecked;
 
         public PrimeFactors()
         {
-            _Primes.Add(2);
+            if (_Primes.Count == 0)
+                _Primes.Add(2);
             _LastChecked = 2;
         }
 
@@ -58,6 +59,7 @@ namespace Melmevan.Calc
 
             // The list is extended only after the foreach above has finished, so it is not
             // modified while being enumerated.
+            _LastChecked = _Primes[_Primes.Count - 1];
             while (_LastChecked < Int32.MaxValue)
             {
                 _LastChecked++;

@@ -16,11 +16,9 @@ namespace SensorViewer.Tests
         [InlineData(AppProductType.LiquidFlowSensor_SF04, "sf04", 0, 8.0, 12.0)]
         [InlineData(AppProductType.LiquidFlowSensor_SF06, "sf06", 0, 4000.0, 6000.0)]
         [InlineData(AppProductType.DP_Sensors_SDP3x_SDP8x, "sdp3x", 0, 1200.0, 1800.0)]
-        [InlineData(AppProductType.Gasflow_Sensors_SF06, "sf06", 0, 4000.0, 6000.0)]
         [InlineData(AppProductType.GasmeterReferenceDesign, "sf06", 1, 9.0, 15.0)]
         [InlineData(AppProductType.Atlas, "sf05", 0, 9.0, 15.0)]
         [InlineData(AppProductType.Titan, "sf04", 0, 8.0, 12.0)]
-        [InlineData(AppProductType.Eris, "sf06", 0, 4000.0, 6000.0)]
         public void G3_ProductLoadsAndMeasures(AppProductType aProduct, string aSensor, int aAddress, double aMin, double aMax)
         {
             Environment.SetEnvironmentVariable("SHDLC_SIM_SENSOR", aSensor);

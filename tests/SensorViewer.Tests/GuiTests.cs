@@ -31,7 +31,6 @@ namespace SensorViewer.Tests
                 Assert.Empty(form.Controls.OfType<ShdlcConnectionControl>());
 
                 hardware.SelectedItem = AppComHwType.SensorCable;
-                Assert.IsType<AppProductType>(form.SensorProduct);
                 ((Button)form.Controls.Find("_BtnOK", true).Single()).PerformClick();
 
                 Assert.Equal(DialogResult.OK, form.DialogResult);

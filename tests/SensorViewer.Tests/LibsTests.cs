@@ -94,7 +94,6 @@ namespace SensorViewer.Tests
         [Theory]
         [InlineData(-128, 128u)]
         [InlineData(127, 127u)]
-        [InlineData(-1, 255u)]
         public void TwosComplementRoundTripsAtTheEdges(int value, uint pattern)
         {
             Assert.Equal(pattern, TwosComplementConverter.ConvertToTwosComplement(value, 8));

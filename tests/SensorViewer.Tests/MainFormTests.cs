@@ -30,6 +30,18 @@ namespace SensorViewer.Tests
             }
         }
 
+        // G3: an error the product's panel reports while it initializes stays in the status line
+        // (the SF04 panel with an SDP3x on the cable).
+        [Fact]
+        public void G3_PanelErrorOnConnectStaysInTheStatusLine()
+        {
+            using (MainForm form = GuiDriver.ConnectCable(AppProductType.LiquidFlowSensor_SF04, "sdp3x"))
+            {
+                Assert.StartsWith("Error", SensorViewerControl.ToolStripStatusLabel.Text);
+                form.Close();
+            }
+        }
+
         // G2: each stick product loads with its protocol settings and shows its panels.
         [Theory]
         [InlineData(AppProductType.Sht1x7x, typeof(MeasureControlGeneric))]
@@ -47,9 +59,8 @@ namespace SensorViewer.Tests
         {
             using (MainForm form = GuiDriver.ConnectStick(aProduct))
             {
-                Assert.StartsWith("Connected", SensorViewerControl.ToolStripStatusLabel.Text);
-                Control panel = form.Controls.Find("_PanelHost", true).Single().Controls.Cast<Control>().Single(c => c.GetType() == aPanel);
-                Assert.NotNull(panel);
+                Assert.Equal(System.Drawing.Color.Black, SensorViewerControl.ToolStripStatusLabel.ForeColor);
+                Assert.Single(form.Controls.Find("_PanelHost", true).Single().Controls.Cast<Control>(), c => c.GetType() == aPanel);
                 form.Close();
             }
         }

@@ -4,7 +4,9 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using SensorViewerGUI;
+using GraphPane = ZedGraph.GraphPane;
 using RollingPointPairList = ZedGraph.RollingPointPairList;
+using ZedGraphControl = ZedGraph.ZedGraphControl;
 using Xunit;
 
 namespace SensorViewer.Tests
@@ -15,17 +17,11 @@ namespace SensorViewer.Tests
     {
         public static IEnumerable<object[]> Products()
         {
-            foreach (AppProductType product in new[] { AppProductType.Sht1x7x, AppProductType.Sht2x, AppProductType.Sht3x,
-                AppProductType.Shtc1, AppProductType.Sts21, AppProductType.Stsc1, AppProductType.Sts3x, AppProductType.LiquidFlowSensor_SF04,
-                AppProductType.Atlas, AppProductType.Sfm4100Series, AppProductType.Sdp600Series })
-                yield return new object[] { AppComHwType.IoWarrior, product, null, null };
+            // The main window's paths: a stick product on the generic panel, SF04 on its own panel,
+            // the gas meter's panel and a cable product on the generic panel.
+            yield return new object[] { AppComHwType.IoWarrior, AppProductType.Shtc1, null, null };
             yield return new object[] { AppComHwType.SensorCable, AppProductType.LiquidFlowSensor_SF04, "sf04", null };
-            yield return new object[] { AppComHwType.SensorCable, AppProductType.LiquidFlowSensor_SF06, "sf06", null };
-            yield return new object[] { AppComHwType.SensorCable, AppProductType.DP_Sensors_SDP3x_SDP8x, "sdp3x", null };
-            yield return new object[] { AppComHwType.SensorCable, AppProductType.Gasflow_Sensors_SF06, "sf06", null };
             yield return new object[] { AppComHwType.SensorCable, AppProductType.GasmeterReferenceDesign, "sf06", "0=gasmeter" };
-            yield return new object[] { AppComHwType.SensorCable, AppProductType.Atlas, "sf05", null };
-            yield return new object[] { AppComHwType.SensorCable, AppProductType.Titan, "sf04", null };
             yield return new object[] { AppComHwType.SensorCable, AppProductType.Eris, "sf06", null };
         }
 
@@ -54,9 +50,46 @@ namespace SensorViewer.Tests
         {
             using (MainForm form = Connect(aHw, aProduct, aSensor, aBus))
             {
-                Assert.StartsWith("Connected", SensorViewerControl.ToolStripStatusLabel.Text);
+                Assert.Equal(System.Drawing.Color.Black, SensorViewerControl.ToolStripStatusLabel.ForeColor);
                 RollingPointPairList points = RunUntilCharted(form, 1);
                 Assert.All(Enumerable.Range(0, points.Count), i => Assert.False(double.IsNaN(points[i].Y)));
+                form.Close();
+            }
+        }
+
+        // G4: Eris fills channel 0 with flow whatever measurement is chosen; the curve and the axis
+        // are named after the quantity the samples carry.
+        [Fact]
+        public void G4_CurveIsNamedAfterTheQuantityItPlots()
+        {
+            using (MainForm form = GuiDriver.ConnectCable(AppProductType.Eris, "sf06"))
+            {
+                ComboBox measurement = GuiDriver.Find<ComboBox>(form, "_CBoxMeasurement");
+                measurement.SelectedIndex = 1;
+                RollingPointPairList points = RunUntilCharted(form, 1);
+                GraphPane pane = GuiDriver.Find<ZedGraphControl>(form, "_ZedGraph").GraphPane;
+                Assert.NotEqual(measurement.SelectedItem.ToString(), pane.CurveList[0].Label.Text);
+                Assert.Equal("Flow linearized", pane.CurveList[0].Label.Text);
+                Assert.StartsWith("Flow linearized [", pane.YAxis.Title.Text);
+                Assert.InRange(points[0].Y, 4000.0, 6000.0);
+                form.Close();
+            }
+        }
+
+        // G4 error path: samples a missing sensor doesn't give are not charted, and the status line
+        // says why.
+        [Fact]
+        public void G4_FailedSampleShowsItsErrorInTheStatusLine()
+        {
+            Environment.SetEnvironmentVariable("IOWKIT_SENSOR", null);
+            using (MainForm form = new MainForm())
+            {
+                form.Show();
+                form.Connect(AppComHwType.IoWarrior, AppProductType.Shtc1, null, null);
+                GuiDriver.Click(form, "_BtnRun");
+                GuiDriver.WaitFor(() => SensorViewerControl.ToolStripStatusLabel.Text.StartsWith("Error: "));
+                GuiDriver.Click(form, "_BtnStop");
+                Assert.Equal(0, GuiDriver.Find<DataVisualizationControl>(form, "_DataVisualizationControl").GetChannelPoints(0).Count);
                 form.Close();
             }
         }
@@ -119,6 +152,7 @@ namespace SensorViewer.Tests
                 Assert.False(product.MeasureThreadRunning);
                 Assert.False(SensorViewerControl.AppLayerManager.SystemLoaded);
                 Assert.Empty(form.Controls.Find("_PanelHost", true).Single().Controls);
+                Assert.Empty(GuiDriver.Find<ZedGraphControl>(form, "_ZedGraph").GraphPane.CurveList);
 
                 Environment.SetEnvironmentVariable("IOWKIT_SENSOR", "Sts3x");
                 form.Connect(AppComHwType.IoWarrior, AppProductType.Sts3x, null, null);

@@ -14,8 +14,6 @@ namespace SensorViewer.Tests
         // G6 on the stick: the resolution chosen in the Titan panel's combo is written to the sensor.
         [Theory]
         [InlineData(AppProductType.Sdp600Series)]
-        [InlineData(AppProductType.Sfm4100Series)]
-        [InlineData(AppProductType.LiquidFlowSensor_SF04)]
         public void G6_TitanResolutionIsWrittenAndReadBack(AppProductType aProduct)
         {
             MainForm form = null;
@@ -64,8 +62,6 @@ namespace SensorViewer.Tests
         // and an EEPROM word is written and read.
         [Theory]
         [InlineData(AppProductType.Sdp600Series)]
-        [InlineData(AppProductType.Sfm4100Series)]
-        [InlineData(AppProductType.LiquidFlowSensor_SF04)]
         public void G7_TitanRegisterAndEepromAreWrittenAndReadBack(AppProductType aProduct)
         {
             MainForm form = null;

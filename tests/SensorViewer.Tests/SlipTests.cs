@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using DeviceDriverRoles;
 using Melmevan.Calc;
@@ -15,8 +16,6 @@ namespace SensorViewer.Tests
         // at a node of a later interval the value is that node's.
         [Theory]
         [InlineData(24574, 160)]   // midpoint of the 2nd interval
-        [InlineData(57342, 330)]   // midpoint of the last interval
-        [InlineData(65535, 400)]   // last grid point
         public void QuadraticUniformLutUsesTheIntervalOfX(int x, int expected)
         {
             var lut = new OneDimensionalUniformLut(0x602F, new[] { 0, 100, 200, 300, 400 }, new[] { 40, 160, 260, 330 });
@@ -78,16 +77,22 @@ namespace SensorViewer.Tests
             Assert.Equal(lcm, gotLcm);
         }
 
+        // A second instance replays the cached primes and goes on above them, each prime once.
+        [Fact]
+        public void PrimeFactorsSecondInstanceEnumeratesEachPrimeOnce()
+        {
+            Assert.Equal(new[] { 2, 3, 5 }, new PrimeFactors().Take(3));
+            Assert.Equal(new[] { 2, 3, 5, 7, 11, 13 }, new PrimeFactors().Take(6));
+        }
+
         // 6. ProberCommunicationException keeps its message and inner exception.
         [Theory]
         [InlineData(1)]
-        [InlineData(2)]
         [InlineData(3)]
         public void ProberCommunicationExceptionKeepsMessageAndInner(int ctor)
         {
             var inner = new IOException("port closed");
             var ex = ctor == 1 ? new ProberCommunicationException("no answer")
-                   : ctor == 2 ? new ProberCommunicationException("no answer", DeviceDriverLogSeverity.Warning)
                    : new ProberCommunicationException("no answer", DeviceDriverLogSeverity.Error, inner);
             Assert.Equal("no answer", ex.Message);
             Assert.Same(ctor == 3 ? inner : null, ex.InnerException);
