@@ -3,8 +3,9 @@
  * running measurement, one curve per enabled channel, and the value of the chosen MeasureFilter
  * per channel beside it. Each curve is named after the channel info its samples carry; the first
  * failed sample of a run is shown in the status line. Initialize subscribes to the product's
- * measure thread events and Deinitialize drops them and the curves. The designer routes both Resize and Move to ResizeControl,
- * which suspends layout and then resumes it with an immediate layout pass.
+ * measure thread events and Deinitialize drops them and the curves. The designer routes both
+ * Resize and Move to ResizeControl, which suspends layout and then resumes it with an immediate
+ * layout pass.
  */
 using System;
 using System.Collections.Generic;
