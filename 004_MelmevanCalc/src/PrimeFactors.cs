@@ -30,7 +30,6 @@ namespace Melmevan.Calc
         {
             if (_Primes.Count == 0)
                 _Primes.Add(2);
-            _LastChecked = 2;
         }
 
         private bool IsPrime(int aCheckValue)
