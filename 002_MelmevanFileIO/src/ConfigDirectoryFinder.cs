@@ -105,8 +105,7 @@ namespace Melmevan.FileIO
 
                         SiAuto.Main.LogDebug(string.Format("Found config file {0}", configFile));
 
-                        // This stops only the search of this folder; the remaining default folders
-                        // are still searched.
+                        // This stops the search; the remaining default folders are not searched.
                         break;
                     }
                     else if (!sourceFileList.Contains(configFile))
@@ -115,6 +114,11 @@ namespace Melmevan.FileIO
                         // below.
                         sourceFileList.Add(configFile);
                     }
+                }
+
+                if (configFileFound)
+                {
+                    break;
                 }
             }
 
