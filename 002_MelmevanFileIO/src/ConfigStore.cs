@@ -139,9 +139,8 @@ namespace Melmevan.FileIO {
                 return false;
             }
 
-            // Compares section names, option names and values by membership only. Order and
-            // duplicates are ignored, and value lists are checked only one way, so {a} equals
-            // {a,b}.
+            // Compares section names, option names and values by membership only. Order is
+            // ignored; value lists must match in count and contain each other's values.
             var enumerateSections = EnumerateSections().ToArray();
             var enumerateSections1 = configStore.EnumerateSections().ToArray();
 
@@ -168,7 +167,8 @@ namespace Melmevan.FileIO {
                     var strings1 = configStore.GetStrings(section, option);
 
                     // 6. values
-                    if (strings.Any(s => !strings1.Contains(s))) return false;
+                    if (strings.Length != strings1.Length) return false;
+                    if (strings.Any(s => !strings1.Contains(s)) || strings1.Any(s => !strings.Contains(s))) return false;
                 }
             }
 
@@ -179,10 +179,9 @@ namespace Melmevan.FileIO {
         /// <inheritdoc />
         public override int GetHashCode()
         {
-            // Hashes the wrapped source's reference identity, so two stores that compare equal can
-            // still have different hash codes.
+            // Hashes the section count, which stores that compare equal always share.
             if (_configSource != null)
-                return _configSource.GetHashCode();
+                return EnumerateSections().Count();
 
             return 0;
         }
@@ -768,9 +767,9 @@ namespace Melmevan.FileIO {
             catch (Exception ex)
             {
                 throw new FormatException(
-                  String.Format("while parsing table {1} in [{0}]: " + ex.Message,
+                  String.Format("while parsing table {1} in [{0}]: {2}",
                                 section,
-                                prefix));
+                                prefix, ex.Message), ex);
             }
 
             // Header lookup order: explicit argument, then a Headers option, then the first option
@@ -889,9 +888,9 @@ namespace Melmevan.FileIO {
             T retVal;
             try
             {
-                // Convert.ChangeType uses the current culture, while the default was written
-                // invariantly.
-                retVal = (T)Convert.ChangeType(ret.Trim(), typeof(T));
+                // Convert.ChangeType uses the invariant culture, matching how the default was
+                // written.
+                retVal = (T)Convert.ChangeType(ret.Trim(), typeof(T), CultureInfo.InvariantCulture);
             }
             catch (Exception ex)
             {
