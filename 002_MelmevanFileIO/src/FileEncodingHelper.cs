@@ -57,7 +57,8 @@ namespace Melmevan.FileIO
                     0,
                     fileTextBytes.Length,
                     output,
-                    0);
+                    0,
+                    true);
             }
             catch (ArgumentException)
             {
