@@ -40,7 +40,7 @@ namespace Melmevan.FileIO
             bool deleted = true;
 
             string filter = Path.GetFileName(path);
-            string dirPath = Path.GetDirectoryName(path) ?? string.Empty;
+            string dirPath = Path.GetDirectoryName(Path.GetFullPath(path)) ?? string.Empty;
             // The watcher is set up before the delete so that a delete that Windows finishes
             // later, after the last handle closes, is still seen.
             using (AutoResetEvent autoResetEvent = new AutoResetEvent(false))
