@@ -57,9 +57,8 @@ namespace Melmevan.FileIO {
 			var ascii = Encoding.ASCII;
 			var d = ascii.GetBytes(aLine);
 
-			// An empty line gives a zero-length array, so indexing it throws
-			// IndexOutOfRangeException before this check can run.
-			if (d[0] != ':')
+			// An empty line gives a zero-length array, which is reported as a format error.
+			if (d.Length == 0 || d[0] != ':')
 				throw new FormatException("Each line must start with ':' in Intel HEX file, also line " + aLineNumber);
 
 			var line = new IntelHexFileContent.IntelHexLine();
