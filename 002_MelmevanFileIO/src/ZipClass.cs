@@ -83,10 +83,10 @@ namespace Melmevan.FileIO {
                 for( int i = 0; i < fileNames.Length; i++ ) {
                     FileInfo f = new FileInfo( fileNames[i] );
                     // The entry name is the path relative to the input dir, e.g. "C:\in\sub\f.txt"
-                    // with input "C:\in" gives "sub\f.txt". This only works when aInputDir has no
-                    // trailing separator and matches the case and form of the full path; otherwise
-                    // the full path stays in the entry name.
-                    string enryName = f.FullName.Replace( string.Format( @"{0}\", aInputDir ), "" );
+                    // with input "C:\in" gives "sub\f.txt". The input dir is made absolute and
+                    // given exactly one trailing separator before its length is cut off.
+                    string baseDir = Path.GetFullPath( aInputDir ).TrimEnd( Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar ) + Path.DirectorySeparatorChar;
+                    string enryName = f.FullName.Substring( baseDir.Length );
                     AddFileToArchive( fileNames[i], enryName, archive, aTargetFile );
                 } /* for */
             }
