@@ -651,8 +651,8 @@ namespace Melmevan.Calc
             // Non-ASCII characters are mapped by Encoding.ASCII before hashing.
             if (!string.IsNullOrEmpty(aContent))
             {
-                HashAlgorithm hashAlgorithm = new MD5CryptoServiceProvider();
-                bytes = hashAlgorithm.ComputeHash(Encoding.ASCII.GetBytes(aContent));
+                using (HashAlgorithm hashAlgorithm = new MD5CryptoServiceProvider())
+                    bytes = hashAlgorithm.ComputeHash(Encoding.ASCII.GetBytes(aContent));
             }
             return bytes;
         }
@@ -662,11 +662,13 @@ namespace Melmevan.Calc
             var bytes = new byte[16];
             if (aContent != null)
             {
-                HashAlgorithm hashAlgorithm = new MD5CryptoServiceProvider();
-                // The stream is rewound so the whole content is hashed; it must therefore be
-                // seekable.
-                aContent.Position = 0L;
-                bytes = hashAlgorithm.ComputeHash(aContent);
+                using (HashAlgorithm hashAlgorithm = new MD5CryptoServiceProvider())
+                {
+                    // The stream is rewound so the whole content is hashed; it must therefore be
+                    // seekable.
+                    aContent.Position = 0L;
+                    bytes = hashAlgorithm.ComputeHash(aContent);
+                }
             }
             return bytes;
         }
