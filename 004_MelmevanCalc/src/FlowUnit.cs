@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text.RegularExpressions;
 
 namespace Melmevan.Calc
@@ -65,10 +66,10 @@ namespace Melmevan.Calc
                 else
                 {
                     flowUnit.Conditions = Conditions.Standard;
-                    // Uses the current culture. A decimal point may not parse as expected under
-                    // locales that use a comma.
-                    flowUnit.Temperature = double.Parse(matcher.Groups["temp"].Value);
-                    flowUnit.Pressure = double.Parse(matcher.Groups["pressure"].Value);
+                    // Uses the invariant culture, so a decimal point parses the same under
+                    // every locale.
+                    flowUnit.Temperature = double.Parse(matcher.Groups["temp"].Value, CultureInfo.InvariantCulture);
+                    flowUnit.Pressure = double.Parse(matcher.Groups["pressure"].Value, CultureInfo.InvariantCulture);
                 }
             }
 
