@@ -46,11 +46,15 @@ namespace Melmevan.Calc
             {
                 if (step < 0)
                     step = -step;
-                // If "to" is within one step of int.MaxValue, "i += step" wraps to a negative
-                // value that still satisfies "i <= to", so the loop never ends. For example,
-                // Int32(int.MaxValue - 1, int.MaxValue) repeats forever.
+                // If "to" is within one step of int.MaxValue, "i += step" would wrap to a negative
+                // value that still satisfies "i <= to". The loop therefore stops when the remaining
+                // gap is smaller than one step.
                 for (var i = from; i <= to; i += step)
+                {
                     yield return i;
+                    if ((long)to - i < step)
+                        break;
+                }
             }
             else
             {
@@ -71,9 +75,14 @@ namespace Melmevan.Calc
                 step = 1;
             if (from <= to)
             {
-                // Near uint.MaxValue the increment wraps to a small value and the loop never ends.
+                // Near uint.MaxValue the increment would wrap to a small value, so the loop stops
+                // when the remaining gap is smaller than one step.
                 for (var i = from; i <= to; i += step)
+                {
                     yield return i;
+                    if (to - i < step)
+                        break;
+                }
             }
             else
             {
@@ -99,7 +108,12 @@ namespace Melmevan.Calc
                 if (step < 0)
                     step = -step;
                 for (var i = from; i <= to; i += step)
+                {
                     yield return i;
+                    // Stops before "i += step" can wrap past long.MaxValue, as in Int32.
+                    if (i > to - step)
+                        break;
+                }
             }
             else
             {
@@ -117,7 +131,12 @@ namespace Melmevan.Calc
             if (from <= to)
             {
                 for (var i = from; i <= to; i += step)
+                {
                     yield return i;
+                    // Stops before "i += step" can wrap past ulong.MaxValue, as in UInt32.
+                    if (to - i < step)
+                        break;
+                }
             }
             else
             {
