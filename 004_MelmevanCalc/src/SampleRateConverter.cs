@@ -122,10 +122,9 @@ namespace Melmevan.Calc
         {
             double[] aDownsampledValues;
             var nSource = aSourceValues.Length;
-            // Index 0 is kept, so one extra slot is needed. When the length is not a multiple of
-            // R, the last slot stays 0.0. For example, 10 samples with R=5 keep indices 0 and 5,
-            // and slot 2 is never written.
-            var nDownsampled = nSource / _DownsampleFactor + 1;
+            // Index 0 is kept, so the slot count rounds up. For example, 10 samples with R=5
+            // keep indices 0 and 5, and 11 samples keep indices 0, 5 and 10.
+            var nDownsampled = (nSource + _DownsampleFactor - 1) / _DownsampleFactor;
             aDownsampledValues = new double[nDownsampled];
 
             var integratorHistory = new double[_FilterOrder];
