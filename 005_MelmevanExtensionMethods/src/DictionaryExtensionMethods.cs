@@ -20,9 +20,8 @@ namespace Melmevan.ExtensionMethods
                 dict.Add(key, value);
             }
 
-            // The pair is found by a linear scan using Equals, not the dictionary's comparer, so a
-            // custom comparer or a null key can make this throw.
-            return dict.First(s => s.Key.Equals(key));
+            // The pair is built from the requested key and the value held for it.
+            return new KeyValuePair<TKey, TValue>(key, value);
         }
 
 
@@ -39,8 +38,8 @@ namespace Melmevan.ExtensionMethods
                 dict.Add(key, value);
             }
 
-            // Same linear lookup as the overload above, with the same comparer caveat.
-            return dict.First(s => s.Key.Equals(key));
+            // The pair is built the same way as in the overload above.
+            return new KeyValuePair<TKey, TValue>(key, value);
         }
 
     }
