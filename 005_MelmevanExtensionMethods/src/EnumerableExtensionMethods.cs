@@ -134,11 +134,16 @@ namespace Melmevan.ExtensionMethods
         /// </summary>
         private static bool DoCompare<T>(IEnumerable<T> list1, IEnumerable<T> list2, Dictionary<T, int> cnt)
         {
-            // Dictionary keys cannot be null, so a null element in list1 throws here.
+            // Dictionary keys cannot be null, so null elements are counted separately.
+            var nullCount = 0;
             foreach (var s in list1)
             {
                 var currentValue = s;
-                if (cnt.ContainsKey(currentValue))
+                if (currentValue == null)
+                {
+                    nullCount++;
+                }
+                else if (cnt.ContainsKey(currentValue))
                 {
                     cnt[currentValue]++;
                 }
@@ -151,7 +156,11 @@ namespace Melmevan.ExtensionMethods
             foreach (var s in list2)
             {
                 var currentValue = s;
-                if (cnt.ContainsKey(currentValue))
+                if (currentValue == null)
+                {
+                    nullCount--;
+                }
+                else if (cnt.ContainsKey(currentValue))
                 {
                     cnt[currentValue]--;
                 }
@@ -165,7 +174,7 @@ namespace Melmevan.ExtensionMethods
 
             // A surplus in either list leaves a nonzero count, e.g. list1 {a,a} and list2 {a}
             // leaves 1.
-            return cnt.Values.All(c => c == 0);
+            return nullCount == 0 && cnt.Values.All(c => c == 0);
         }
 
         /// <summary>
