@@ -53,8 +53,9 @@ namespace Melmevan.ExtensionMethods
         public static Stream ByteArrayToStream(this byte[] bytes)
         {
             MemoryStream stream = new MemoryStream();
-            // Position is left at the end after writing, so a reader must rewind before reading.
+            // Rewinding after writing lets callers read the written bytes from the start.
             stream.Write(bytes, 0, bytes.Length);
+            stream.Position = 0;
             return stream;
         }
 
