@@ -301,9 +301,9 @@ namespace Melmevan.SHDLC.SensorCable
 
     public byte[] I2cTransceive(byte I2cAddr, byte NbrTxData, byte NbrRxData, UInt16 TimeoutMs, byte[] TxData)
     {
-      // The driver writes into a fixed 200 byte buffer, so NbrRxData above 200 makes the copy
-      // below throw.
-      byte[] result = new byte[200];
+      // The driver writes into a buffer of at least 200 bytes, grown to hold NbrRxData when it
+      // asks for more.
+      byte[] result = new byte[Math.Max(200, (int)NbrRxData)];
 
       SensorCableException.ThrowIfError(SensorCableDllAdapter.I2cTransceive(_Connection.PortHandle, _SlaveAddr, I2cAddr, NbrTxData, NbrRxData, TimeoutMs, TxData, result));
       byte[] rx = new byte[NbrRxData];
