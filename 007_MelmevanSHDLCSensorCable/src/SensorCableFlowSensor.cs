@@ -920,15 +920,20 @@ namespace Melmevan.SHDLC.SensorCable
 				 
 				 // Read temperature
 				 MeasurementType = MeasureType.Temperature;
-				 StartSingleMeasurement();
-				 // This uses a fixed 100 ms timeout here instead of the Timeout property.
-				 result = GetSingleMeasurementSigned(100);
-
-				 // Return to normal mode
-				 MeasurementType = MeasureType.Flow;
-				 // Restarts continuous measurement with an interval of zero, the same value
-				 // InitializeFlowReference uses.
-				 StartContinuousMeasurement(0);
+				 try
+				 {
+				 	StartSingleMeasurement();
+				 	// This uses a fixed 100 ms timeout here instead of the Timeout property.
+				 	result = GetSingleMeasurementSigned(100);
+				 }
+				 finally
+				 {
+				 	// Return to normal mode
+				 	MeasurementType = MeasureType.Flow;
+				 	// Restarts continuous measurement with an interval of zero, the same value
+				 	// InitializeFlowReference uses.
+				 	StartContinuousMeasurement(0);
+				 }
 				 
 				 _driverState = DevDriverState.Ready;
 			 }
@@ -963,11 +968,16 @@ namespace Melmevan.SHDLC.SensorCable
 						throw new SensorCableException("Timeout while waiting for sensor to stop continuous measurement");
 				 }
 				 
-				 // Read chip Serial number
-				 result = ReadChipSerialNumber().ToString();
-				 
-				 // Return to normal mode
-				 StartContinuousMeasurement(0);
+				 try
+				 {
+				 	// Read chip Serial number
+				 	result = ReadChipSerialNumber().ToString();
+				 }
+				 finally
+				 {
+				 	// Return to normal mode
+				 	StartContinuousMeasurement(0);
+				 }
 				 
 				 _driverState = DevDriverState.Ready;
 			 }
