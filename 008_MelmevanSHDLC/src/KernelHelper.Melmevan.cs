@@ -8,10 +8,12 @@ namespace Melmevan.SHDLC
     /// </summary>
     public class KernelHelper
     {
-        [DllImport("Kernel32.dll")]
+        [DllImport("Kernel32.dll", SetLastError = true)]
         public static extern IntPtr LoadLibrary(string path);
 
-        [DllImport("Kernel32.dll")]
-        public static extern uint GetLastError();
+        public static uint GetLastError()
+        {
+            return (uint)Marshal.GetLastWin32Error();
+        }
     }
 }
