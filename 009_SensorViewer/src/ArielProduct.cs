@@ -127,7 +127,8 @@ namespace SensorViewer
                 throw new Exception("ArielProduct.Measure: the measure channel #" + aChannel + " is disabled.");
 
             // Backup the sensor registers.
-            ((ArielSensor) Sensor).BackupRegisters();
+            lReturn = ((ArielSensor) Sensor).BackupRegisters();
+            bool lBackupDone = lReturn == AppLayerError.Type.NoError;
 
             // Each step below runs only if every earlier step returned NoError, so the first
             // failure skips the rest and becomes the return value.
@@ -144,9 +145,10 @@ namespace SensorViewer
                 lReturn = MeasureGetMeasurand(lMeasId, out aMeasValue);
 
             // Restore the sensor registers to their original values.
-            ((ArielSensor) Sensor).RestoreRegisters();
+            if (lBackupDone)
+                ((ArielSensor) Sensor).RestoreRegisters();
 
-            // RestoreRegisters runs before this point whatever the result, which undoes the
+            // RestoreRegisters runs before this point whenever the backup succeeded, which undoes the
             // continuous mode and the AdvUserReg value that MeasureConfigure wrote.
             return lReturn;
         }
