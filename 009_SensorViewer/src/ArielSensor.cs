@@ -380,8 +380,8 @@ namespace SensorViewer
         }
 
         /// <summary>
-        /// This is a read-modify-write of UserReg. Despite the parameter name, true sets the 0x0800
-        /// bit (named "Disable…") and false clears it. The register is written only when the bit
+        /// This is a read-modify-write of UserReg. True clears the 0x0800
+        /// bit (named "Disable…") and false sets it. The register is written only when the bit
         /// actually has to change.
         /// </summary>
         public AppLayerError.Type MultipleMeasReadout(bool aAllowMultipleReadout)
@@ -397,14 +397,14 @@ namespace SensorViewer
 
             if (error == AppLayerError.Type.NoError)
             {
-                if ((aAllowMultipleReadout) && ((regVal & _DisableMultipleMeasReadoutMask) == 0))
+                if ((aAllowMultipleReadout == false) && ((regVal & _DisableMultipleMeasReadoutMask) == 0))
                 {
                     regVal = (ushort)(regVal | _DisableMultipleMeasReadoutMask);
                     error = WriteRegister(ArielRegID.UserReg, regVal);
                 }
-                // The first branch sets the bit, so this condition cannot also match on the same
-                // call. At most one write happens.
-                if ((aAllowMultipleReadout == false) && ((regVal & _DisableMultipleMeasReadoutMask) > 0))
+                // The two conditions require opposite values of aAllowMultipleReadout, so they cannot
+                // both match on the same call. At most one write happens.
+                if ((aAllowMultipleReadout) && ((regVal & _DisableMultipleMeasReadoutMask) > 0))
                 {
                     regVal = (ushort)(regVal & ~_DisableMultipleMeasReadoutMask);
                     error = WriteRegister(ArielRegID.UserReg, regVal);
