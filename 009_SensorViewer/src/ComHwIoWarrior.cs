@@ -191,6 +191,8 @@ namespace SensorViewer
                 }
                 if (dll_IowKitWrite(this._IoHandle, 1, tmpBuffer, 8) != 8)
                 {
+                    dll_IowKitCloseDevice(this._IoHandle);
+                    this._IoHandle = 0;
                     throw new Exception("ComhwIoWarrior.OpenConnection: IoWarrior communication error.");
                 }
                 // Set only after the enable report succeeded, so a failed open leaves the object
@@ -710,6 +712,7 @@ namespace SensorViewer
                     // used on pipe 1.
                     if (dll_IowKitWrite(this._IoHandle, 0, tmpTxBuffer, 8) == 0)
                     {
+                        dll_IowKitCloseDevice(this._IoHandle);
                         this._IoHandle = 0;
                         tmpNoError = false;
                     }
@@ -730,11 +733,15 @@ namespace SensorViewer
         }
 
         /// <summary>
-        /// Drops the current handle without closing it, then reopens the device and restores the
+        /// Closes the current handle if one is open, then reopens the device and restores the
         /// timeout and interface mode. A failed mode write throws instead of returning false.
         /// </summary>
         private bool Reload()
         {
+            if (this._IoHandle != 0)
+            {
+                dll_IowKitCloseDevice(this._IoHandle);
+            }
             this._IoHandle = 0;
             bool tmpNoError = Load();
 
