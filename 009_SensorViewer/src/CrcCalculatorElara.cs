@@ -19,9 +19,10 @@ namespace SensorViewer
         public override object Clone()
         {
             // Initialize() runs in the constructor as well, so this only rebuilds the same table.
-            // CrcEverySecondByte is not copied, so the clone starts with it false.
+            // CrcEverySecondByte is copied, so the clone parses frames in the same mode.
             CrcCalculatorElara new_obj = new CrcCalculatorElara();
             new_obj.Initialize();
+            new_obj._CrcEverySecondByte = this._CrcEverySecondByte;
             return new_obj;
         }
 
