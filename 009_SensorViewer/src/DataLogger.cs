@@ -116,15 +116,16 @@ namespace SensorViewer
             if (!File.Exists(aFilePath))
             {
                 // create directory if it does not exist
-                if (!Directory.Exists(LogFileDir))
+                if (!string.IsNullOrEmpty(LogFileDir) && !Directory.Exists(LogFileDir))
                 {
                     Directory.CreateDirectory(LogFileDir);
                 }
                 // create new csv file
-                aLocalLogFile = File.Create(LogFileDir + "\\" + LogFileNameNoExt + ".csv");
+                aLocalLogFile = File.Create(aFilePath);
                 aLocalLogFile.Close();
             }
             // open csv file (will return a stream, if file does not exist a FileNotFoundException will be raised)
+            CloseLogFile();
             _CsvFileStream = File.CreateText(aFilePath);
 
             // reset FirstLogEventOccured
@@ -154,7 +155,7 @@ namespace SensorViewer
         public void EnableLogging()
         {
             // subscribe to NewDataEvent
-            _SensorProduct._NewMeasureDataEvent += _NewMeasureDataEventDelegate;
+            if (_SensorProduct != null) _SensorProduct._NewMeasureDataEvent += _NewMeasureDataEventDelegate;
 
         }
 
@@ -163,7 +164,7 @@ namespace SensorViewer
         public void DisableLogging()
         {
             // unsubscribe to NewDataEvent
-            _SensorProduct._NewMeasureDataEvent -= _NewMeasureDataEventDelegate;
+            if (_SensorProduct != null) _SensorProduct._NewMeasureDataEvent -= _NewMeasureDataEventDelegate;
             // the following statement gives the data logger the change to process the final new data event (that raises the flag to end
             // the thread)
             Application.DoEvents();
