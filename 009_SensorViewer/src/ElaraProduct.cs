@@ -819,9 +819,9 @@ namespace SensorViewer
                     }
                     if (resultCode == AppLayerError.Type.NoError)
                     {
-                        // subtract the last two 'status' bits for error checking,
-                        // see datasheet p.11
-                        ((MeasValTick)aMeasValue).Value = humiTick >> 2;
+                        // shift to the 12-bit value, which drops the last two 'status' bits
+                        // for error checking, see datasheet p.11
+                        ((MeasValTick)aMeasValue).Value = humiTick >> 4;
                     }
 
                     break;
@@ -865,7 +865,7 @@ namespace SensorViewer
                     }
                     if (resultCode == AppLayerError.Type.NoError)
                     {
-                        ((MeasValTick)aMeasValue).Value = tempTick;
+                        ((MeasValTick)aMeasValue).Value = tempTick >> 2;
                     }
 
                     break;
