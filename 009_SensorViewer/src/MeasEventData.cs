@@ -80,9 +80,8 @@ namespace SensorViewer
             // copy data
             foreach (KeyValuePair<int, MeasureInfo> kvp2 in aMeasEventData._MeasChInfo)
             {
-                // Channels whose MeasureInfo is still null are left out of the copy's info map.
-                // GetMeasureChannelNumbers on the copy then omits them.
-                if (kvp2.Value != null) this._MeasChInfo.Add(kvp2.Key, (MeasureInfo)kvp2.Value.Clone());
+                // Channels whose MeasureInfo is still null keep a null entry in the copy's info map.
+                this._MeasChInfo.Add(kvp2.Key, kvp2.Value != null ? (MeasureInfo)kvp2.Value.Clone() : null);
             }
 
             // copy time stamp format
@@ -109,6 +108,10 @@ namespace SensorViewer
             // construction. Dictionary keys are unique, so a matching count with no unknown key
             // means the same set.
             if (aMeasValues.Count != this.NoOfChannels) throw (new Exception("MeasEventData.Add: number of measured values does not match with the number of channels in the MeasEventData object."));
+            foreach (int key in aMeasValues.Keys)
+            {
+                if (!this._MeasSamples.ContainsKey(key)) throw (new Exception("MeasEventData.Add: the measure channel number does not exist in the MeasEventData object."));
+            }
             this._MeasNumbers.Add(aMeasNbr);
             this._TimeStamps.Add(aTimeStamp);
             foreach(KeyValuePair<int, MeasSample>kvp in aMeasValues)
@@ -231,8 +234,8 @@ namespace SensorViewer
         {
             List<int> numbers = new List<int>();
 
-            // The keys come from the info map rather than the sample map. For copies this leaves
-            // out channels that had no MeasureInfo.
+            // The keys come from the info map rather than the sample map. Both maps hold the same
+            // channel keys.
             foreach (KeyValuePair<int, MeasureInfo> kvp in this._MeasChInfo)
             {
                 numbers.Add(kvp.Key);
