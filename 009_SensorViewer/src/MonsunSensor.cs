@@ -364,8 +364,16 @@ namespace SensorViewer
                     // Four bytes are read: temperature word then humidity word, each most
                     // significant byte first.
                     returnValue = I2cComHw.ReceiveFrame(ComProtocolConfig, 4, out receivedData);
-                    aMeasuredTempValue = Convert.ToUInt16(((uint)(receivedData.Data[0]) << 8) | receivedData.Data[1]);
-                    aMeasuredHumiValue = Convert.ToUInt16(((uint)(receivedData.Data[2]) << 8) | receivedData.Data[3]);
+                    if (returnValue == AppLayerError.Type.NoError)
+                    {
+                        aMeasuredTempValue = Convert.ToUInt16(((uint)(receivedData.Data[0]) << 8) | receivedData.Data[1]);
+                        aMeasuredHumiValue = Convert.ToUInt16(((uint)(receivedData.Data[2]) << 8) | receivedData.Data[3]);
+                    }
+                    else
+                    {
+                        aMeasuredTempValue = 0;
+                        aMeasuredHumiValue = 0;
+                    }
                 }
                 else 
                 {
