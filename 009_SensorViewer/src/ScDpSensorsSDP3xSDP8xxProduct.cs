@@ -263,10 +263,10 @@ namespace SensorViewer
             aMeasureInfo = new MeasureInfoLin();
             aMeasureInfo.ProdMeasType = aMeasurement;
             // The reported range is the signed 16-bit raw range divided by the current scale
-            // factor in integer arithmetic. For example, factor 10 gives -3276 to 3276.
+            // factor. For example, factor 10 gives -3276.8 to 3276.7.
             aMeasureInfo.UnitCode = _UnitCode[(int)((ScDpSensorsSDP3xSDP8xxProdMeasType)aMeasurement).ID];
-            ((MeasureInfoLin)aMeasureInfo).MinVal = (short.MinValue / _ScaleFactor[(int)((ScDpSensorsSDP3xSDP8xxProdMeasType)aMeasurement).ID]);
-            ((MeasureInfoLin)aMeasureInfo).MaxVal = (short.MaxValue / _ScaleFactor[(int)((ScDpSensorsSDP3xSDP8xxProdMeasType)aMeasurement).ID]);
+            ((MeasureInfoLin)aMeasureInfo).MinVal = ((float)short.MinValue / _ScaleFactor[(int)((ScDpSensorsSDP3xSDP8xxProdMeasType)aMeasurement).ID]);
+            ((MeasureInfoLin)aMeasureInfo).MaxVal = ((float)short.MaxValue / _ScaleFactor[(int)((ScDpSensorsSDP3xSDP8xxProdMeasType)aMeasurement).ID]);
 
             return (AppLayerError.Type.NoError);
         }
@@ -394,6 +394,7 @@ namespace SensorViewer
 
         protected override void MeasureThread(Object aMeasureThreadData)
         {
+            bool tStopEventSent = false;
             try
             {
                 // Every timestamp comes from this clock. Each loop pass takes one reading of it as
@@ -472,6 +473,7 @@ namespace SensorViewer
                     _Device.StopContinuousMeasurement(); // stop measurement, if it was interrupted while starting it
                     MeasureThreadStopRequested = true;
                     SendAfterMeasureThreadStopedEvent();
+                    tStopEventSent = true;
 
                     Application.DoEvents();
                     throw (e);                
@@ -534,7 +536,10 @@ namespace SensorViewer
                 // lets pending window messages run around the stop notification.
                 MessageBox.Show("Error: " + e.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 Application.DoEvents();
-                SendAfterMeasureThreadStopedEvent();
+                if (!tStopEventSent)
+                {
+                    SendAfterMeasureThreadStopedEvent();
+                }
                 Application.DoEvents();
             }
             finally
