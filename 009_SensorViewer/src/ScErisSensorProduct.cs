@@ -511,6 +511,7 @@ namespace SensorViewer
             MeasEventData lEventData;
             MeasureInfo lInfo;
             UInt64 lSampleCnt = 0;
+            bool lStopEventSent = false;
             System.Diagnostics.Stopwatch lEvntInterval = new System.Diagnostics.Stopwatch();
 
             try
@@ -573,6 +574,7 @@ namespace SensorViewer
                     mDevice.StopContinuousMeasurement();
                     MeasureThreadStopRequested = true;
                     SendAfterMeasureThreadStopedEvent();
+                    lStopEventSent = true;
                     Application.DoEvents();
                     throw;
                 }
@@ -627,7 +629,10 @@ namespace SensorViewer
                 // user closes it.
                 MessageBox.Show("Error: " + lException.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 Application.DoEvents();
-                SendAfterMeasureThreadStopedEvent();
+                if (!lStopEventSent)
+                {
+                    SendAfterMeasureThreadStopedEvent();
+                }
                 Application.DoEvents();
             }
             finally
