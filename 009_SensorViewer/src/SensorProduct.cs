@@ -177,6 +177,8 @@ namespace SensorViewer
                 throw new Exception("Error occured while sensor initialization: " + AppLayerError.Translate(error));
             }
 
+            MeasureThreadStopRequested = false;
+
             // Send event, so e.g. a chart component can prepare its part
             SendBeforeMeasureThreadStartedEvent();
 
@@ -184,10 +186,20 @@ namespace SensorViewer
             System.Windows.Forms.Application.DoEvents();
 
             // Start the thread
-            _MeasureThreadRunning = true;
+            lock (_Lock)
+            {
+                if (_MeasureThreadRunning)
+                {
+                    throw new Exception("SensorProduct.RunMeasureThread: Measure thread already running, restart not possible.");
+                }
+                if (_MeasureThreadStopRequested)
+                {
+                    return;
+                }
+                _MeasureThreadRunning = true;
+            }
             // The running flag is set before the thread starts, so a StopMeasureThread call right
             // after this one still waits for the thread.
-            MeasureThreadStopRequested = false;
             System.Threading.Thread thread = new System.Threading.Thread(MeasureThread);
             // Highest priority keeps the sampling loop from being starved by the GUI thread.
             thread.Priority = System.Threading.ThreadPriority.Highest;

@@ -87,6 +87,26 @@ namespace SensorViewer.Tests
             }
         }
 
+        // A Stop that comes while Run still lets the GUI prepare keeps the thread from starting.
+        [Fact]
+        public void StopWhileRunStartsKeepsTheThreadStopped()
+        {
+            Environment.SetEnvironmentVariable("IOWKIT_SENSOR", "Sht3x");
+            var manager = new AppLayerManager();
+            manager.LoadSystem(AppComHwType.IoWarrior, SensorViewerGUI.MainForm.GetStickComHwConfig(AppProductType.Sht3x), AppProductType.Sht3x, SensorViewerGUI.MainForm.GetStickComProtocolConfig(AppProductType.Sht3x));
+            try
+            {
+                manager.SensorProduct._BeforeMeasureThreadStartedEvent += sender => manager.SensorProduct.StopMeasureThread();
+                manager.SensorProduct.RunMeasureThread(new MeasureThreadData());
+                Thread.Sleep(200);
+                Assert.False(manager.SensorProduct.MeasureThreadRunning);
+            }
+            finally
+            {
+                manager.ShutDownSystem();
+            }
+        }
+
         [Fact]
         public void LoadingWithoutStickSaysSo()
         {
