@@ -88,9 +88,9 @@ namespace SensorViewer
                     // The flow range depends on the sensor's own scale factor, so this case talks
                     // to the device, unlike the fixed cases.
                     error = ((TitanSensor)Sensor).GetScaleFactorFlow(out scaleFactorLin);
-                    // The range is set only when the scale factor was read. Integer division
-                    // truncates toward zero, so a factor of 500 gives -32768/500 = -65 and
-                    // 32767/500 = 65; on failure aMeasureInfo keeps no range and the error is
+                    // The range is set only when the scale factor was read. Float division
+                    // keeps the fraction, so a factor of 500 gives -32768/500 = -65.536 and
+                    // 32767/500 = 65.534; on failure aMeasureInfo keeps no range and the error is
                     // returned.
                     if (error == AppLayerError.Type.NoError)
                     {
@@ -102,8 +102,8 @@ namespace SensorViewer
                         {
                             aMeasureInfo.UnitCode = sensUnitCode;
                         }
-                        ((MeasureInfoLin)aMeasureInfo).MinVal = Int16.MinValue / scaleFactorLin;
-                        ((MeasureInfoLin)aMeasureInfo).MaxVal = Int16.MaxValue / scaleFactorLin;
+                        ((MeasureInfoLin)aMeasureInfo).MinVal = (float)Int16.MinValue / scaleFactorLin;
+                        ((MeasureInfoLin)aMeasureInfo).MaxVal = (float)Int16.MaxValue / scaleFactorLin;
                     }
                     break;
                 case TitanProdMeasureID.TempMeasLinCelsius:
