@@ -162,8 +162,8 @@ namespace SensorViewer {
                         if (lAppLayerError == AppLayerError.Type.NoError) {
                             (aMeasureInfo).UnitCode = lFlowUnit;
                         }
-                        ((MeasureInfoLin)(aMeasureInfo)).MinVal = (Int16.MinValue / ScaleFactor);
-                        ((MeasureInfoLin)(aMeasureInfo)).MaxVal = (Int16.MaxValue / ScaleFactor);
+                        ((MeasureInfoLin)(aMeasureInfo)).MinVal = ((float)Int16.MinValue / ScaleFactor);
+                        ((MeasureInfoLin)(aMeasureInfo)).MaxVal = ((float)Int16.MaxValue / ScaleFactor);
                     }
                     break;
 
@@ -467,10 +467,10 @@ namespace SensorViewer {
                             if (lFirstLoop || lChangedSensor || (lMeasId != lPreviousMeasure)) {
                                 lAppLayerError = MeasureConfigure(lMeasId);
                             }
-                            // Sensor information such as the flow scale factor is read only on the
-                            // first pass or after an error, not when just the measurement ID
+                            // Sensor information such as the flow scale factor is read on the
+                            // first pass, after an error, or when the measurement ID
                             // changes.
-                            if ((lAppLayerError == AppLayerError.Type.NoError) && (lFirstLoop || lChangedSensor)) {
+                            if ((lAppLayerError == AppLayerError.Type.NoError) && (lFirstLoop || lChangedSensor || (lMeasId != lPreviousMeasure))) {
                                 lAppLayerError = MeasureGetInfoFromSensor(lMeasId);
                             }
                             if (lAppLayerError == AppLayerError.Type.NoError) {
