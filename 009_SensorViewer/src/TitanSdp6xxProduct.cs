@@ -197,10 +197,9 @@ namespace SensorViewer
 
                     // Get the scale factor for the flow
                     error = ((TitanSensor)Sensor).GetScaleFactorFlow(out ScalingFactorFlow);
-                    // The limits follow from the signed 16-bit range divided by the scale factor;
-                    // both operands are integers, so the division truncates toward zero. For
-                    // example, a factor of 60 gives -32768/60 = -546 and 32767/60 = 546. A factor
-                    // of 0 raises DivideByZeroException here.
+                    // The limits follow from the signed 16-bit range divided by the scale factor.
+                    // For example, a factor of 60 gives -32768/60 = -546.13 and 32767/60 = 546.12.
+                    // A factor of 0 gives infinite limits.
                     if (error == AppLayerError.Type.NoError)
                     {
                         // Set the unit code
@@ -215,8 +214,8 @@ namespace SensorViewer
                         }
 
                         // Set the measurement type limits
-                        ((MeasureInfoLin)aMeasureInfo).MinVal = Int16.MinValue / ScalingFactorFlow;
-                        ((MeasureInfoLin)aMeasureInfo).MaxVal = Int16.MaxValue / ScalingFactorFlow;
+                        ((MeasureInfoLin)aMeasureInfo).MinVal = (float)Int16.MinValue / ScalingFactorFlow;
+                        ((MeasureInfoLin)aMeasureInfo).MaxVal = (float)Int16.MaxValue / ScalingFactorFlow;
                     }
 
                     // Exit the case
@@ -232,7 +231,7 @@ namespace SensorViewer
 
                     // Get the scale factor for the flow
                     error = ((TitanSensor)Sensor).GetScaleFactorFlow(out ScalingFactorFlow);
-                    // The integer limits are the same as in the pascal case, scaled by 0.0040186,
+                    // The limits are the same as in the pascal case, scaled by 0.0040186,
                     // the reciprocal of the 248.84 pascal per inch of water below; a factor of 60
                     // gives about -2.194 to 2.194. Here the unit code is fixed rather than read
                     // from the sensor.
@@ -246,8 +245,8 @@ namespace SensorViewer
                         aMeasureInfo.UnitCode.TimeBase.Val = TimeBase.TimeBaseEnum.none;
 
                         // Set the measurement type limits
-                        ((MeasureInfoLin)aMeasureInfo).MinVal = (Int16.MinValue / ScalingFactorFlow) * 0.0040186F;
-                        ((MeasureInfoLin)aMeasureInfo).MaxVal = (Int16.MaxValue / ScalingFactorFlow) * 0.0040186F;
+                        ((MeasureInfoLin)aMeasureInfo).MinVal = ((float)Int16.MinValue / ScalingFactorFlow) * 0.0040186F;
+                        ((MeasureInfoLin)aMeasureInfo).MaxVal = ((float)Int16.MaxValue / ScalingFactorFlow) * 0.0040186F;
                     }
 
                     // Exit the case
@@ -640,10 +639,11 @@ namespace SensorViewer
                         // MeasureConfigure.
                         if (AppErrCode == AppLayerError.Type.NoError)
                         {
-                            if (FirstMeasure || RestoreRestoreRegisters)
+                            if (FirstMeasure || RestoreRestoreRegisters || CurrentMeasId != LastMeasureId)
                             {
-                                // The scale factor is reread only on the first pass or after an
-                                // error; other passes reuse _CurrentScalingFactor.
+                                // The scale factor is reread on the first pass, after an error or
+                                // when the measurement ID changes; other passes reuse
+                                // _CurrentScalingFactor.
                                 AppErrCode = MeasureGetInfoFromSensor(CurrentMeasId);
                             }
                         }
