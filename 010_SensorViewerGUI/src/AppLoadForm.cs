@@ -330,6 +330,7 @@ namespace SensorViewerGUI
                         if (_ComHwConfigControl != null)
                         {
                             Controls.Remove(_ComHwConfigControl);
+                            _ComHwConfigControl.Dispose();
                             _ComHwConfigControl = null;
                             // Shrinks the form to 110% of the hardware combo's width, for example
                             // 209 px becomes (int)229.9 = 229.
