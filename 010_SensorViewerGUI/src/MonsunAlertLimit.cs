@@ -65,7 +65,7 @@ namespace SensorViewerGUI
                 case MonsunProdMeasureID.TempMeasFahrenheit:
                     _GbxTitle.Text = "Alert Limits: Temperature [°F]";
 
-                    SetMinimum(-13.0M);
+                    SetMinimum(-49.0M);
                     SetMaximum(265.384765625M);
                     SetIncrement(0.615234375M);
                     SetDecimalPlaces(1);
@@ -153,7 +153,7 @@ namespace SensorViewerGUI
             }
             set
             {
-                _NbrUpDownLowSet.Value = (decimal)value;
+                _NbrUpDownLowSet.Value = (decimal)(double)value;
             }
         }
         public float LimitLowClear
@@ -164,7 +164,7 @@ namespace SensorViewerGUI
             }
             set
             {
-                _NbrUpDownLowClear.Value = (decimal)value;
+                _NbrUpDownLowClear.Value = (decimal)(double)value;
             }
         }
         public float LimitHighSet
@@ -175,7 +175,7 @@ namespace SensorViewerGUI
             }
             set
             {
-                _NbrUpDownHighSet.Value = (decimal)value;
+                _NbrUpDownHighSet.Value = (decimal)(double)value;
             }
         }
         public float LimitHighClear
@@ -186,7 +186,7 @@ namespace SensorViewerGUI
             }
             set
             {
-                _NbrUpDownHighClear.Value = (decimal)value;
+                _NbrUpDownHighClear.Value = (decimal)(double)value;
             }
         }
 

@@ -78,6 +78,31 @@ namespace SensorViewer.Tests
             }
         }
 
+        // G9: in degF the dialog takes limits down to the sensor's -45 degC (-49 degF); a low set
+        // limit of about -40 degF written on OK is shown again on reopening.
+        [Theory]
+        [InlineData(AppProductType.Sht3x)]
+        [InlineData(AppProductType.Sts3x)]
+        public void G9_FahrenheitLimitsReachTheSensorsLowEnd(AppProductType aProduct)
+        {
+            using (MainForm form = GuiDriver.ConnectStick(aProduct))
+            {
+                SensorViewerControl.AppLayerManager.SensorProduct.SelectMeasurement(0, aProduct == AppProductType.Sht3x
+                    ? (ProdMeasType)new MonsunProdMeasType(MonsunProdMeasureID.TempMeasFahrenheit)
+                    : new Sts3xProdMeasType(Sts3xProdMeasureID.TempMeasFahrenheit));
+                decimal shown = 0;
+                GuiDriver.User(() => GuiDriver.Click(form, "_BtnAlertConfig"), d =>
+                    GuiDriver.Find<NumericUpDown>(TempLimits(d), "_NbrUpDownLowSet").Value = -49M + 15 * 0.615234375M);
+                GuiDriver.User(() => GuiDriver.Click(form, "_BtnAlertConfig"), d =>
+                {
+                    shown = GuiDriver.Find<NumericUpDown>(TempLimits(d), "_NbrUpDownLowSet").Value;
+                    GuiDriver.Click(d, "_BtnCancel");
+                });
+                Assert.InRange(shown, -40.5M, -39M);
+                form.Close();
+            }
+        }
+
         // G10: a calibration field chosen in the panel becomes the sensor's active one and the panel
         // re-reads it with its scale factor; a default field set in the dialog is active after the
         // reset and shown.
