@@ -43,7 +43,7 @@ namespace SensorViewerGUI
                 // or infinite float throws OverflowException in the decimal cast. The value is not
                 // snapped to the step grid here, because Validating only runs when focus leaves a
                 // spinner.
-                _NbrUpDownLowSet.Value = (decimal)value;
+                _NbrUpDownLowSet.Value = (decimal)(double)value;
             }
         }
 
@@ -55,7 +55,7 @@ namespace SensorViewerGUI
             }
             set
             {
-                _NbrUpDownLowClear.Value = (decimal)value;
+                _NbrUpDownLowClear.Value = (decimal)(double)value;
             }
         }
 
@@ -67,7 +67,7 @@ namespace SensorViewerGUI
             }
             set
             {
-                _NbrUpDownHighSet.Value = (decimal)value;
+                _NbrUpDownHighSet.Value = (decimal)(double)value;
             }
         }
 
@@ -79,7 +79,7 @@ namespace SensorViewerGUI
             }
             set
             {
-                _NbrUpDownHighClear.Value = (decimal)value;
+                _NbrUpDownHighClear.Value = (decimal)(double)value;
             }
         }
         #endregion
@@ -117,7 +117,7 @@ namespace SensorViewerGUI
                 case Sts3xProdMeasureID.TempMeasFahrenheit:
                     _GbxTitle.Text = "Alert Limits: Temperature [°F]";
 
-                    SetMinimum(-13.0M);
+                    SetMinimum(-49.0M);
                     SetMaximum(265.384765625M);
                     SetIncrement(0.615234375M);
                     SetDecimalPlaces(1);
