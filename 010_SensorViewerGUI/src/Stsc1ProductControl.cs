@@ -114,12 +114,13 @@ namespace SensorViewerGUI
             try
             {
                 // EnumHelper.GetDescription turns the ProductType value into display text. On
-                // failure this label keeps its previous text, while the interface and address
-                // labels are reset to "-".
+                // failure this label is reset to "-", like the interface and address
+                // labels.
                 _LblSensorVal.Text = SensorViewer.EnumHelper.GetDescription(SensorViewerControl.AppLayerManager.ProductType);
             }
             catch (Exception Exc)
             {
+                _LblSensorVal.Text = "-";
                 MessageBox.Show(Exc.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
