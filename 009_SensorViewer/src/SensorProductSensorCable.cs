@@ -45,6 +45,7 @@ namespace SensorViewer
             MeasEventData lEventData;
             MeasureInfo lInfo;
             UInt64 lSampleCnt = 0;
+            bool lStopEventSent = false;
             System.Diagnostics.Stopwatch lEvntInterval = new System.Diagnostics.Stopwatch();
 
             try
@@ -77,6 +78,7 @@ namespace SensorViewer
                     aDevice.StopContinuousMeasurement();
                     MeasureThreadStopRequested = true;
                     SendAfterMeasureThreadStopedEvent();
+                    lStopEventSent = true;
                     Application.DoEvents();
                     throw;
                 }
@@ -116,7 +118,10 @@ namespace SensorViewer
             {
                 MessageBox.Show("Error: " + lException.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 Application.DoEvents();
-                SendAfterMeasureThreadStopedEvent();
+                if (!lStopEventSent)
+                {
+                    SendAfterMeasureThreadStopedEvent();
+                }
                 Application.DoEvents();
             }
             finally
