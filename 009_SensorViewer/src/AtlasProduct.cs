@@ -104,12 +104,16 @@ namespace SensorViewer
       }
 
       // backup some registers of the sensor.
-      ((AtlasSensor)this.Sensor).BackupRegisters();
+      err = ((AtlasSensor)this.Sensor).BackupRegisters();
+      bool backupDone = err == AppLayerError.Type.NoError;
 
       AtlasProdMeasureID measure_id = this.MeasChNbrToAtlasProdMeasId(aChannel);
 
       // do measurement configuration.
-      err = this.MeasureConfigure(measure_id);
+      if (err == AppLayerError.Type.NoError)
+      {
+        err = this.MeasureConfigure(measure_id);
+      }
 
       // get sensor informations needed to calculate the measurand.
       if (err == AppLayerError.Type.NoError)
@@ -130,7 +134,10 @@ namespace SensorViewer
       }
 
       // restore the backuped registers.
-      ((AtlasSensor)this.Sensor).RestoreRegisters();
+      if (backupDone)
+      {
+        ((AtlasSensor)this.Sensor).RestoreRegisters();
+      }
 
       return err;
     }

@@ -86,12 +86,15 @@ namespace SensorViewer {
 
             TitanProdMeasureID lMeasId;
 
-            ((TitanSensor)this.Sensor).BackupRegisters();
+            lAppLayerError = ((TitanSensor)this.Sensor).BackupRegisters();
+            bool lBackupDone = lAppLayerError == AppLayerError.Type.NoError;
 
             lMeasId = MeasChNbrToTitanProdMeasId(aChannel); //Convert measurement channel nbr to TitanProdMeasId
             // Each step runs only if the previous one succeeded. The first error is what gets
             // returned, and aMeasValue then stays null or holds an unfilled value.
-            lAppLayerError = MeasureConfigure(lMeasId);
+            if (lAppLayerError == AppLayerError.Type.NoError) {
+                lAppLayerError = MeasureConfigure(lMeasId);
+            }
             if (lAppLayerError == AppLayerError.Type.NoError) {
                 lAppLayerError = MeasureGetInfoFromSensor(lMeasId);
             }
@@ -102,7 +105,9 @@ namespace SensorViewer {
                 lAppLayerError = MeasureGetMeasurand(lMeasId, out aMeasValue);
             }
 
-            ((TitanSensor)this.Sensor).RestoreRegisters();
+            if (lBackupDone) {
+                ((TitanSensor)this.Sensor).RestoreRegisters();
+            }
             return lAppLayerError;
         }
 

@@ -102,13 +102,17 @@ namespace SensorViewer
             }
 
             // Back-up the sensor registers
-            ((TitanSensor)Sensor).BackupRegisters();
+            error = ((TitanSensor)Sensor).BackupRegisters();
+            bool backupDone = error == AppLayerError.Type.NoError;
 
             // Get the measurement identifier
             TitanSdp6xxProdMeasureID measId = MeasChNbrToTitanSdp6xxProdMeasId(aChannel);
 
             // Configure the measure request
-            error = MeasureConfigure(measId);
+            if (error == AppLayerError.Type.NoError)
+            {
+                error = MeasureConfigure(measId);
+            }
             // Each step runs only when all earlier steps succeeded, so the first failing step's
             // code is the one returned; if a step before MeasureGetMeasurand fails, aMeasValue
             // stays null.
@@ -125,8 +129,8 @@ namespace SensorViewer
                 error = MeasureSendMeasureCommand(measId);
             }
             // The measurand is read only after the measure command was accepted; RestoreRegisters
-            // below runs whatever the outcome, so the sensor registers are put back even after a
-            // failed step.
+            // below runs whenever the backup succeeded, so the sensor registers are put back even
+            // after a failed step.
             if (error == AppLayerError.Type.NoError)
             {
                 // Get the measurand
@@ -134,7 +138,10 @@ namespace SensorViewer
             }
 
             // Restore the sensor registers
-            ((TitanSensor)Sensor).RestoreRegisters();
+            if (backupDone)
+            {
+                ((TitanSensor)Sensor).RestoreRegisters();
+            }
 
             // Retrun the error status
             return error;
