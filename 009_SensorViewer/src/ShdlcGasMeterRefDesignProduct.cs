@@ -581,6 +581,7 @@ namespace SensorViewer
             //
             // Measurement thread, polling
             //
+            bool stopEventSent = false;
             try
             {
                 // Filled by ReadFlow along with the float; only flowCounterFloat is used
@@ -644,12 +645,13 @@ namespace SensorViewer
                     MeasureThreadStopRequested = true;      // not really necessary in this thread context,
                     //                                         but may be useful if this code.
                     SendAfterMeasureThreadStopedEvent();
+                    stopEventSent = true;
                     // Lets pending messages run so the stop event can be handled before the
                     // exception leaves this block.
                     Application.DoEvents();
 
                     // The rethrown exception is caught by the outer catch of this method, which
-                    // shows it in a message box and sends the stop event a second time.
+                    // shows it in a message box and does not send the stop event again.
                     throw (e);                          // re-throw the same exception, but keep the good stack trace info
                 }
 
@@ -784,7 +786,10 @@ namespace SensorViewer
                 //
                 // Stop the loop
                 //
-                SendAfterMeasureThreadStopedEvent();
+                if (!stopEventSent)
+                {
+                    SendAfterMeasureThreadStopedEvent();
+                }
                 Application.DoEvents();
 
                 // Do not re-throw, in order to keep the MeasureThread silently alive.
