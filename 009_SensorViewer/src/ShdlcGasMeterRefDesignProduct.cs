@@ -600,12 +600,12 @@ namespace SensorViewer
                 double currentVolFloat = 0.0f;
 
                 // gas recognition signals
-                UInt64 currentGasrecLutCntr;
-                // Compared against currentGasrecLutCntr to detect that a new gas recognition
+                UInt64 currentGasrecTimeStamp;
+                // Compared against currentGasrecTimeStamp to detect that a new gas recognition
                 // result is available.
-                UInt64 gasrecLutCntr;
-                float gasrecFlow, gasrecVolume, gasrecK;
-                byte gasrecGasType;
+                UInt64 gasrecTimeStamp;
+                float gasrecK, gasrecCF, gasrecCFF;
+                byte gasrecLut;
                 bool gasrecIsValid;
                 string usedGas;
                 // Kept across passes, so Eris samples repeat the last recognized gas name; it
@@ -632,7 +632,7 @@ namespace SensorViewer
                     _Device.ReadVolume(out currentVolCntr, out currentVolFloat);
 
                     // get initial gas recognition signals
-                    _Device.ReadGasRecognitionSignals(out currentGasrecLutCntr, out gasrecFlow, out gasrecVolume, out gasrecK, out gasrecGasType, out gasrecIsValid);
+                    _Device.ReadGasRecognitionSignals(out currentGasrecTimeStamp, out gasrecK, out gasrecCF, out gasrecCFF, out gasrecLut, out gasrecIsValid);
 
                     // enable gas recognition
                     _Device.GasRecognitionCycle = gasRecCycle;
@@ -693,10 +693,10 @@ namespace SensorViewer
                     _Device.ReadFlow(out flowCounterInt, out flowCounterFloat);
 
                     // get gas recognition signals
-                    _Device.ReadGasRecognitionSignals(out gasrecLutCntr, out gasrecFlow, out gasrecVolume, out gasrecK, out gasrecGasType, out gasrecIsValid);
-                    // Only a strictly larger counter counts as a new result; an equal or smaller
+                    _Device.ReadGasRecognitionSignals(out gasrecTimeStamp, out gasrecK, out gasrecCF, out gasrecCFF, out gasrecLut, out gasrecIsValid);
+                    // Only a strictly later timestamp counts as a new result; an equal or smaller
                     // value leaves the gas name and the manual state unchanged.
-                    if (gasrecLutCntr > currentGasrecLutCntr)
+                    if (gasrecTimeStamp > currentGasrecTimeStamp)
                     {
                         // get used gas only if sensor is Eris.
                         if (GetSensorType() == SensorType.Eris)
@@ -708,7 +708,7 @@ namespace SensorViewer
                         }
 
                         // update reference
-                        currentGasrecLutCntr = gasrecLutCntr;
+                        currentGasrecTimeStamp = gasrecTimeStamp;
 
                         // reset request flag after triggering gas recognition
                         if (ManualGasRecognitionRequest == ManualGasRecognitionState.GasRecognitionStarted)
@@ -746,18 +746,18 @@ namespace SensorViewer
                     // build measurement data based on product subtype
                     switch (GetSensorType())
                     {
-                        // Channel 4 receives gasrecFlow, channel 5 gasrecVolume, and channel 7 the
-                        // gas type byte widened to Int32, which matches the slot order set up in
+                        // Channel 4 receives gasrecK, channel 5 gasrecCF, and channel 7 the
+                        // LUT number byte widened to Int32, which matches the slot order set up in
                         // Load.
                         case SensorType.Titan:
                             AddMeasureEventDataTitan(measEventData, sampleNbr, currentTime, flowCounterFloat, flowUser, (float)currentVolFloat, (float)volumeUser,
-                                                gasrecFlow, gasrecVolume, gasrecGasType);
+                                                gasrecK, gasrecCF, gasrecLut);
                             break;
-                        // Channel 4 receives gasrecFlow and channel 8 the gas name; the gas volume
-                        // and gas type read above are not sent for Eris.
+                        // Channel 4 receives gasrecK and channel 8 the gas name; the CF and LUT
+                        // number read above are not sent for Eris.
                         case SensorType.Eris:
                             AddMeasureEventDataEris(measEventData, sampleNbr, currentTime, flowCounterFloat, flowUser, (float)currentVolFloat, (float)volumeUser,
-                                                   gasrecFlow, usedGas);
+                                                   gasrecK, usedGas);
                             break;
                         default:
                             throw new Exception("ShdlcGasMeterRefDesignProduct.MeasureThread: unknown sensor type.");
