@@ -2,7 +2,7 @@
  * Stand-in for iowkit.dll, the library of the IO-Warrior USB I2C stick, built as libiowkit.so.
  * Neither the library nor the stick nor the sensors exist here, so this file plays the stick and one
  * sensor plugged into it. It works at the level of the 8-byte reports that
- * 009_SensorViewer/src/ComHwIoWarrior.cs exchanges on pipe 1: mode enable (01), I2C write (02) and
+ * SensorViewer/src/ComHwIoWarrior.cs exchanges on pipe 1: mode enable (01), I2C write (02) and
  * read (03) reports with ACK/NAK, and Sensibus mode. It exports exactly the functions that file
  * imports, with uint32_t handles, uint64_t lengths and int for the marshalled bool results.
  *
