@@ -1,25 +1,23 @@
-/* Stand-in for Windows' Kernel32.dll, as far as KernelHelper (008) declares it: LoadLibrary and
- * GetLastError. Built as libKernel32.so; a dllmap next to Melmevan.SHDLC.dll points the
- * Kernel32.dll imports here. LoadLibrary dlopens the unpacked driver globally, so a later
- * DllImport of the driver's name finds it by its soname. The path comes with Windows separators:
- * the backslashes are turned into slashes one by one from the left (the unpack code may have
- * written "x64\ShdlcDriver.dll" as a file name or as a folder and file); of the paths that
- * exist, the one written last is loaded. */
+/* Stand-in for Windows' Kernel32.dll, as far as KernelHelper (Melmevan.SHDLC) declares it:
+ * LoadLibrary, which sets errno for Marshal.GetLastWin32Error. Built as libKernel32.so; a dllmap
+ * next to Melmevan.SHDLC.dll points the Kernel32.dll imports here. LoadLibrary dlopens the unpacked
+ * driver globally, so a later DllImport of the driver's name finds it by its soname. The path
+ * comes with Windows separators: the backslashes are turned into slashes one by one from the left
+ * (the unpack code may have written "x64\ShdlcDriver.dll" as a file name or as a folder and file);
+ * of the paths that exist, the one written last is loaded. */
 #define _GNU_SOURCE
 #include <dlfcn.h>
-#include <stdint.h>
+#include <errno.h>
 #include <stdio.h>
 #include <string.h>
 #include <sys/stat.h>
-
-static __thread uint32_t last_error;
 
 enum { ERROR_MOD_NOT_FOUND = 126, ERROR_BAD_EXE_FORMAT = 193 };
 
 __attribute__((visibility("default"))) void *LoadLibrary(const char *path)
 {
     char p[4096];
-    if (!path || strlen(path) >= sizeof p) { last_error = ERROR_MOD_NOT_FOUND; return NULL; }
+    if (!path || strlen(path) >= sizeof p) { errno = ERROR_MOD_NOT_FOUND; return NULL; }
     int n = 0;
     char best[4096] = "";
     struct timespec best_time = { 0, 0 };
@@ -41,13 +39,8 @@ __attribute__((visibility("default"))) void *LoadLibrary(const char *path)
             best_time = st.st_mtim;
         }
     }
-    if (!best[0]) { last_error = ERROR_MOD_NOT_FOUND; return NULL; }
+    if (!best[0]) { errno = ERROR_MOD_NOT_FOUND; return NULL; }
     void *h = dlopen(best, RTLD_NOW | RTLD_GLOBAL);
-    if (!h) { fprintf(stderr, "LoadLibrary: %s\n", dlerror()); last_error = ERROR_BAD_EXE_FORMAT; }
+    if (!h) { fprintf(stderr, "LoadLibrary: %s\n", dlerror()); errno = ERROR_BAD_EXE_FORMAT; }
     return h;
-}
-
-__attribute__((visibility("default"))) uint32_t GetLastError(void)
-{
-    return last_error;
 }
