@@ -1,40 +1,57 @@
+using System.Drawing;
 using System;
-
 
 namespace DeviceDriverRoles
 {
     /// <summary>
-    /// A prober that handles a whole lot of wafers from a cassette.
+    /// Prober role; disposing releases the prober.
     /// </summary>
-    public interface ILotAwareProber : IProber
+    public interface IProber : IDisposable
     {
-        int GetTotalNumberOfWafers();
-
-        int GetNumberOfUnprobedWafers();
-
-        void RetestLot();
-
-        Boolean LoadWafer(String aSerialNumber);
-
-        void RestoreCassette();
-
-        bool LoadWaferFromSlot(Int32 aStartWaferSlot);
-    }
-
-    /// <summary>
-    /// Flags: a status can combine several states, such as on chuck and aligned.
-    /// </summary>
-    [Flags]
-    public enum WaferStates
-    {
-        WaferIsProfiled = 4,
-        WaferIsOnChuck = 2, 
-        WaferIsAligned = 8,
-        ChuckInZupPosition = 0x10,
         /// <summary>
-        /// None is zero and cannot be tested with HasFlag.
+        /// Raised when the prober needs an operator to act.
         /// </summary>
-        NoWaferPresent = 0x01,
-        None = 0
+        event OperatorInteractionRequiredDelegate OperatorRequest;
+
+        bool InitializeProber();
+        void UnloadWaferManually();
+        bool LoadWaferFromStack();
+        void ProfileWafer();
+        /// <summary>
+        /// When the flag is true the prober also moves to the first die.
+        /// </summary>
+        void AlignWafer(bool aEnableMoveToFirstDie);
+        void ReAlignWafer(bool aEnableMoveToFirstDie);
+
+        void ReleaseContact();
+
+        bool UnloadWaferToStack();
+
+        String CurrentWaferID { get; }
+
+        WaferStates GetWaferStatus();
+
+        /// <summary>
+        /// Returns the current X and Y position as a Point.
+        /// </summary>
+        Point RequestCurrentXYPosition();
+        float RequestContactHeight();
+
+        void MoveToZup();
+        void MoveRelativeDieSteps(int axsteps, int aysteps);
+        void MoveRelativeZ(float aZDistance);
+        void MoveRelativeMachineSteps(int axsteps, int aysteps);
+        void MoveToFirstDiePosition();
+        /// <summary>
+        /// Returns false if the move was not done.
+        /// </summary>
+        Boolean MoveToDiePosition(int xPos, int yPos);
+        void CleanProbeCard();
+
+        /// <summary>
+        /// The number of bad pads is returned through the out parameter.
+        /// </summary>
+        bool PerformProbeMarkInspection(Point aDieCoordinate, out byte aNumberOfBadPads);
+                     
     }
 }

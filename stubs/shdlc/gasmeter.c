@@ -1,5 +1,5 @@
 /* Stand-in (part of ShdlcDriver.so): the gas-meter reference-design board on the simulated bus,
- * answering the commands GasmeterDevice (003) sends through Transceive. All values are big-endian.
+ * answering the commands GasmeterDevice (Melmevan.SHDLC.GasmeterRefDesign) sends through Transceive. All values are big-endian.
  * Its clock runs from power-up; the volume and flow timestamps (100 us units) advance once per
  * measure interval, the volume is the integral of a slowly varying flow of about 12 slm, and a gas
  * recognition completes every recognition cycle, at once when the cycle is set to 0, and 2 s after

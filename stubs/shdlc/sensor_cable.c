@@ -1,6 +1,6 @@
 /* Stand-in for the maker's sensor-cable driver (SensorCableDriver.dll), built as
  * SensorCableDriver.so with soname SensorCableDriver.dll and linked against the ShdlcDriver
- * stand-in, whose simulated bus it shares. It exports the functions SensorCableDllAdapter (007)
+ * stand-in, whose simulated bus it shares. It exports the functions SensorCableDllAdapter (Melmevan.SHDLC.SensorCable)
  * declares and acts on a simulated cable with one simulated sensor on its I2C bus, chosen by
  * SHDLC_SIM_SENSOR when the port is opened:
  *   sf04|titan  Titan chip, I2C 0x40, 5 calibration fields in a 0x1000-word EEPROM, ml/min liquid

@@ -1,5 +1,5 @@
 /* Stand-in for the maker's SHDLC driver (ShdlcDriver.dll), built as ShdlcDriver.so with soname
- * ShdlcDriver.dll. It exports the functions ShdlcDriverDllAdapter (008) declares and answers them
+ * ShdlcDriver.dll. It exports the functions ShdlcDriverDllAdapter (Melmevan.SHDLC) declares and answers them
  * from a simulated RS485 bus instead of a serial port:
  *   SHDLC_SIM_BUS     devices on the bus, read when a port is opened: comma-separated
  *                     <address>=cable or <address>=gasmeter[:eris|:titan] (board subtype 1 or 0),

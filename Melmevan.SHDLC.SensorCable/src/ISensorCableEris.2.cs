@@ -1,7 +1,0 @@
-namespace Melmevan.SHDLC.SensorCable
-{
-	public interface ISensorCableEris : ISensorCableFlowSensor
-	{
-		string SensorPartName { get; }
-	}
-}
