@@ -86,8 +86,8 @@ namespace Melmevan.FileIO {
                     // with input "C:\in" gives "sub\f.txt". The input dir is made absolute and
                     // given exactly one trailing separator before its length is cut off.
                     string baseDir = Path.GetFullPath( aInputDir ).TrimEnd( Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar ) + Path.DirectorySeparatorChar;
-                    string enryName = f.FullName.Substring( baseDir.Length );
-                    AddFileToArchive( fileNames[i], enryName, archive, aTargetFile );
+                    string entryName = f.FullName.Substring( baseDir.Length );
+                    AddFileToArchive( fileNames[i], entryName, archive, aTargetFile );
                 } /* for */
             }
         }
