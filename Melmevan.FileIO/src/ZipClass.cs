@@ -79,13 +79,14 @@ namespace Melmevan.FileIO {
             // subfolders get no entry in the zip.
             string[] fileNames = Directory.GetFiles( aInputDir, "*.*", SearchOption.AllDirectories );
 
+            // The entry name is the path relative to the input dir, e.g. "C:\in\sub\f.txt" with
+            // input "C:\in" gives "sub\f.txt". The input dir is made absolute and given exactly one
+            // trailing separator before its length is cut off.
+            string baseDir = Path.GetFullPath( aInputDir ).TrimEnd( Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar ) + Path.DirectorySeparatorChar;
+
             using( ZipArchive archive = System.IO.Compression.ZipFile.Open( aTargetFile, ZipArchiveMode.Create ) ) {
                 for( int i = 0; i < fileNames.Length; i++ ) {
                     FileInfo f = new FileInfo( fileNames[i] );
-                    // The entry name is the path relative to the input dir, e.g. "C:\in\sub\f.txt"
-                    // with input "C:\in" gives "sub\f.txt". The input dir is made absolute and
-                    // given exactly one trailing separator before its length is cut off.
-                    string baseDir = Path.GetFullPath( aInputDir ).TrimEnd( Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar ) + Path.DirectorySeparatorChar;
                     string entryName = f.FullName.Substring( baseDir.Length );
                     AddFileToArchive( fileNames[i], entryName, archive, aTargetFile );
                 } /* for */
