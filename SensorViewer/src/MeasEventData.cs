@@ -116,7 +116,6 @@ namespace SensorViewer
             this._TimeStamps.Add(aTimeStamp);
             foreach(KeyValuePair<int, MeasSample>kvp in aMeasValues)
             {
-                if (!this._MeasSamples.ContainsKey(kvp.Key)) throw (new Exception("MeasEventData.Add: the measure channel number does not exist in the MeasEventData object."));
                 // The sample is cloned, so the caller can reuse its dictionary and samples after
                 // the call.
                 this._MeasSamples[kvp.Key].Add((MeasSample)kvp.Value.Clone());
