@@ -544,7 +544,7 @@ namespace Melmevan.Calc
             // at bit 0. With 10110110, start 2 and end 4, the mask is 11100, the masked value is
             // 10100 and the result is 101 = 5.
             int data = GetMaskedArea(aValue, aStartIndex, aEndIndex);
-            return data >> aStartIndex;
+            return (int)((uint)data >> aStartIndex);
         }
 
         /// <summary>
@@ -588,7 +588,7 @@ namespace Melmevan.Calc
         {
             // The mask has ones exactly at bits aStartIndex..aEndIndex, computed as 2^(end+1) -
             // 2^start. For start 2 and end 4 this is 32 - 4 = 28, binary 11100.
-            int mask = (int)(Math.Pow(2, (aEndIndex + 1)) - Math.Pow(2, aStartIndex));
+            int mask = (int)(long)(Math.Pow(2, (aEndIndex + 1)) - Math.Pow(2, aStartIndex));
             return (int)aArea & mask;
         }
 

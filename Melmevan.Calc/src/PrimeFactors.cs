@@ -82,6 +82,8 @@ namespace Melmevan.Calc
         public static IEnumerable<Int32> GetPrimeFactors(Int32 aValue, PrimeFactors aPrimeFactors)
         {
             List<Int32> aPrimeFactorsList = new List<Int32>();
+            // 0 is divisible by every prime, so it has no factorisation; it gives an empty list.
+            if (aValue == 0) { return aPrimeFactorsList; }
 
             // Divides out each prime as often as it goes, so factors come out ascending with
             // repeats: 12 gives 2, 2, 3.
@@ -109,7 +111,7 @@ namespace Melmevan.Calc
         /// <returns></returns>
         public static int GCD(int aA, int aB)
         {
-            // 0 has no prime factors to merge (factoring it never ends): gcd(0, x) = x.
+            // 0 has no prime factors to merge: gcd(0, x) = x.
             if (aA == 0 || aB == 0) { return aA + aB; }
             PrimeFactors fact = new PrimeFactors();
             // Both calls share fact, so the second call reuses the primes found by the first.

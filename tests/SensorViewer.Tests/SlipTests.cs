@@ -64,7 +64,16 @@ namespace SensorViewer.Tests
             Assert.Equal(written, range.PutValueIntoMemory(memory, write, start, end));
         }
 
-        // 5. GCD/LCM with no prime factors (1) and with 0.
+        // The documented 32-bit width: the top bit of a line is read and kept like any other.
+        [Fact]
+        public void MemoryAreaRangeOnThirtyTwoBitLines()
+        {
+            var range = new MemoryAreaRange { MemoryWidth = 32 };
+            Assert.Equal(15, range.GetValueFromLine(unchecked((int)0xF0000000), 28, 31));
+            Assert.Equal(0x7FFFFFF5, range.PutValueIntoLine(0x7FFFFFF0, 5, 0, 3));
+        }
+
+        // 5. GCD/LCM with no prime factors (1) and with 0; factoring 0 ends too.
         [Theory]
         [InlineData(1, 1, 1, 1)]
         [InlineData(0, 6, 6, 0)]
@@ -73,6 +82,7 @@ namespace SensorViewer.Tests
         {
             int gotGcd = -1, gotLcm = -1;
             Assert.True(Task.Run(() => { gotGcd = PrimeFactors.GCD(a, b); gotLcm = PrimeFactors.LCM(a, b); }).Wait(5000));
+            Assert.True(Task.Run(() => PrimeFactors.GetPrimeFactors(a, new PrimeFactors()).Count()).Wait(5000));
             Assert.Equal(gcd, gotGcd);
             Assert.Equal(lcm, gotLcm);
         }
